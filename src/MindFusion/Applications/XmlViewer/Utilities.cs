@@ -94,7 +94,7 @@ namespace MindFusion.Applications.XmlViewer
 			if (value == null)
 				return "";
 
-			return Convert.ToString((value).Value);
+			return System.Convert.ToString((value).Value);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace MindFusion.Applications.XmlViewer
 			return Convert.ToBoolean(value);
 		}
 
-        public static string EscapeXmlString(string value)
+        public static string EscapeXmlString(this string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;
@@ -186,7 +186,7 @@ namespace MindFusion.Applications.XmlViewer
 		/// The string passed with all escapes that it contains replaced
 		/// with the corresponding characters.
 		/// </returns>
-        public static string UnescapeXmlString(string value)
+        public static string UnescapeXmlString(this string value)
         {
             if (string.IsNullOrEmpty(value))
                 return value;

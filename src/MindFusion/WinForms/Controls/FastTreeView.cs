@@ -751,12 +751,12 @@ namespace MindFusion.WinForms.Controls
 
             // x axis horizontal line
             dc.DrawLine(nodeTreeBounds.Left + ExpanderPadding, nodeTreeBounds.Top + nodeTreeBounds.Height / 2,
-                nodeTreeBounds.Right - ExpanderPadding, nodeTreeBounds.Top + nodeTreeBounds.Height / 2, ExpanderLineColor, 1);
+                nodeTreeBounds.Right - ExpanderPadding, nodeTreeBounds.Top + nodeTreeBounds.Height / 2, ExpanderLineColor, 1, DashStyle.Solid);
 
             // y axis vertical line
             if (!nodeTreeExpanded)
                 dc.DrawLine(nodeTreeBounds.Left + nodeTreeBounds.Width / 2, nodeTreeBounds.Top + ExpanderPadding,
-                    nodeTreeBounds.Left + nodeTreeBounds.Width / 2, nodeTreeBounds.Bottom - ExpanderPadding, ExpanderLineColor, 1);
+                    nodeTreeBounds.Left + nodeTreeBounds.Width / 2, nodeTreeBounds.Bottom - ExpanderPadding, ExpanderLineColor, 1, DashStyle.Solid);
         }
 
         protected override void OnFontChanged(EventArgs e)
