@@ -1,6 +1,7 @@
 using Descriptors;
 using MindFusion.WinForms.Controls;
 using System;
+using System.Text.RegularExpressions;
 
 namespace MindFusion.Applications.XmlViewer
 {
@@ -132,7 +133,9 @@ namespace MindFusion.Applications.XmlViewer
 
             if (options.MatchWholeWord)
             {
-                return false;
+                // The search text matches only where no word character stands on either side.
+                return Regex.IsMatch(text, @"(?<!\w)" + Regex.Escape(options.FindWhat) + @"(?!\w)",
+                    options.MatchCase ? RegexOptions.None : RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
             }
             else
             {
