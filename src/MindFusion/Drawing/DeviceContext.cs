@@ -337,6 +337,12 @@ namespace MindFusion.Drawing
 
 		}
 
+		public bool DrawString(string s, string fontName, float fontSize, FontStyle fontStyle, Color color, Rectangle rect,
+			HorizontalAlignment halign, VerticalAlignment valign)
+		{
+			return DrawString(s, fontName, fontSize, fontStyle, color, rect, halign, valign, false, Int32.MaxValue, null);
+		}
+
 		public bool DrawString(string s, string fontName, float fontSize, FontStyle fontStyle, Color color, Rectangle rect, 
 			HorizontalAlignment halign, VerticalAlignment valign, bool wrapText, int maxWrapLines, Rectangle? clipRect)
 		{
