@@ -144,6 +144,7 @@ namespace MindFusion.WinForms.Controls
         {
             // find the first visible node
             ITreeNode curr = m_topVisibleNode;
+            Rectangle bounds = Rectangle.Empty;
 
             Graphics gr = CreateGraphics();
             IntPtr hdc = gr.GetHdc();
@@ -173,9 +174,12 @@ namespace MindFusion.WinForms.Controls
 
                     // stop the loop if the desired node has been found
                     if (curr == node)
-                        return new Rectangle(BookmarkAreaWidth + lineNumberSize, pos,
+                    {
+                        bounds = new Rectangle(BookmarkAreaWidth + lineNumberSize, pos,
                             ClientRectangle.Width - BookmarkAreaWidth - lineNumberSize -
                             (m_vertScroll.Visible ? m_vertScroll.Width : 0), sz.Height);
+                        break;
+                    }
 
                     pos += sz.Height;
 
@@ -189,7 +193,7 @@ namespace MindFusion.WinForms.Controls
             }
             gr.ReleaseHdc(hdc);
 
-            return Rectangle.Empty;
+            return bounds;
         }
 
         protected override void OnResize(EventArgs e)
@@ -953,9 +957,9 @@ namespace MindFusion.WinForms.Controls
                     Size sz = GetContentSize(dc, curr, maxWidth);
                     maxWidth += m_childIndentWidth * indent;
 
-                    // return the node whose row contains y
+                    // stop at the node whose row contains y; the HDC is released below before it is returned
                     if (pos <= y && y <= pos + sz.Height)
-                        return curr;
+                        break;
 
                     pos += sz.Height;
 

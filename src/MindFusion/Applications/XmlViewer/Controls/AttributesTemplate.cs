@@ -314,7 +314,6 @@ namespace MindFusion.Applications.XmlViewer.Controls
 			this.propertyGrid.Size = new System.Drawing.Size(299, 345);
 			this.propertyGrid.TabIndex = 1;
 			this.propertyGrid.ToolbarVisible = false;
-			this.propertyGrid.ViewBorderColor = System.Drawing.SystemColors.Window;
 			this.propertyGrid.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(this.propertyGrid_PropertyValueChanged);
 			this.propertyGrid.SelectedGridItemChanged += new System.Windows.Forms.SelectedGridItemChangedEventHandler(this.propertyGrid_SelectedGridItemChanged);
 			// 
