@@ -268,7 +268,8 @@ namespace MindFusion.UI.WinForms
 			}
 			else
 			{
-				host = new Panel { Visible = item.DockStyle != DockStyle.Fill };
+				// Own colour, so that the content does not take the control's dark background.
+				host = new Panel { Visible = item.DockStyle != DockStyle.Fill, BackColor = SystemColors.Control };
 				host.Enter += (s, e) => SetActive(item);
 			}
 			item.Host = host;
