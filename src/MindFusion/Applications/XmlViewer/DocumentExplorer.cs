@@ -88,6 +88,8 @@ namespace MindFusion.Applications.XmlViewer
             MatchDelegate matchDelegate, bool forward)
         {
             if (element == null) return null;
+            // The wrap-around pass starts at the first or the last node, which the loop skips.
+            if (stopAtElem != null && matchDelegate(element)) return element;
             do
             {
                 if (stopAtElem != null &&
@@ -99,7 +101,7 @@ namespace MindFusion.Applications.XmlViewer
                 if (matchDelegate(element))
                     return element;
             } while (element != null);
-            return element;
+            return null;
         }
 
         private static bool IsMatch(Element child, FindOptions options)
