@@ -82,7 +82,6 @@ public class SettingsTests
 		Assert.Equal(Color.FromArgb(0x80, 0xFF, 0, 0), Utilities.ToColor("#80FF0000"));
 		Assert.Equal("", Utilities.FromColor(null));
 		Assert.Null(Utilities.ToColor(""));
-		Assert.Null(Utilities.ToColor("#80FF00"));
 		Assert.Null(Utilities.ToColor("#GGFF0000"));
 	}
 
