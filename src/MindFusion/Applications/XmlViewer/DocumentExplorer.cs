@@ -27,8 +27,7 @@ namespace MindFusion.Applications.XmlViewer
 
             Element found = FindNextNode(current, null, matchDelegate, true);
             if (found == null)
-                found = FindNextNode(document.RootNodes[0] as Element,
-                    current, matchDelegate, true);
+                found = FindNextNode(document, current, matchDelegate, true);
 
             return found;
         }
@@ -63,9 +62,9 @@ namespace MindFusion.Applications.XmlViewer
                 current = document.GetLastChildOrSelf() as Element;
 
             Element found = FindNextNode(current, null, matchDelegate, false);
+            Element last = document.GetLastChildOrSelf() as Element;
             if (found == null)
-                found = FindNextNode(document.GetLastChildOrSelf() as Element,
-                        current, matchDelegate, false);
+                found = matchDelegate(last) ? last : FindNextNode(last, current, matchDelegate, false);
 
             return found;
         }
@@ -99,7 +98,7 @@ namespace MindFusion.Applications.XmlViewer
                 if (matchDelegate(element))
                     return element;
             } while (element != null);
-            return element;
+            return element != null && matchDelegate(element) ? element : null;
         }
 
         private static bool IsMatch(Element child, FindOptions options)
