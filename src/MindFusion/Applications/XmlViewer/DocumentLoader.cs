@@ -119,10 +119,15 @@ namespace MindFusion.Applications.XmlViewer
                     case XmlNodeType.ProcessingInstruction:
                         var procInstChild = new Element(ElementType.ProcessingInstruction)
                         {
-                            Name = reader.Name,
-                            Value = reader.Value
+                            Name = reader.Name
                         };
                         procInstChild.LineNumber = xmlInfo.LineNumber;
+                        // The pseudo-attributes of xml-stylesheet are parsed like the declaration's
+                        // (MainForm reads its type and href); other instructions keep their text.
+                        if (reader.Name == "xml-stylesheet")
+                            ParseAttributes(procInstChild, reader.Value);
+                        else
+                            procInstChild.Value = reader.Value;
                         parent.Children.Add(procInstChild);
                         break;
                     case XmlNodeType.XmlDeclaration:

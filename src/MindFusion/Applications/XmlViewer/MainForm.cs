@@ -1434,11 +1434,12 @@ namespace MindFusion.Applications.XmlViewer
             // DTDs are parsed, but with no resolver external ones are not fetched.
             readerSettings.DtdProcessing = DtdProcessing.Parse;
             readerSettings.XmlResolver = null;
-            XPathDocument xPathDocument = new XPathDocument(XmlReader.Create(source, readerSettings));
+            XPathDocument xPathDocument;
 
             XslCompiledTransform transform = new XslCompiledTransform();
             try
             {
+                xPathDocument = new XPathDocument(XmlReader.Create(source, readerSettings));
                 transform.Load(fileName);
             }
             catch(Exception ex)
@@ -1927,13 +1928,13 @@ namespace MindFusion.Applications.XmlViewer
             Document document = view.Model as Document;
             Element stylesheetElement = null;
             // ForEach stops when the callback returns false, so the first processing instruction
-            // whose name contains "xsl-stylesheet" wins.
+            // whose name contains "xml-stylesheet" wins.
             bool done = document.ForEach(
                 delegate(Element element)
                 {
                     if(element.Type == ElementType.ProcessingInstruction)
                     {
-                        if(element.Name.Contains("xsl-stylesheet"))
+                        if(element.Name.Contains("xml-stylesheet"))
                         {
                             stylesheetElement = element;
                             return false;
@@ -1961,7 +1962,7 @@ namespace MindFusion.Applications.XmlViewer
                 {
                     if(element.Type == ElementType.ProcessingInstruction)
                     {
-                        if(element.Name.Contains("xsl-stylesheet"))
+                        if(element.Name.Contains("xml-stylesheet"))
                         { 
                             stylesheetElement = element;
                             return false;   
