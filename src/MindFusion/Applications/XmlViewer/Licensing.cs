@@ -36,10 +36,11 @@ namespace MindFusion.Applications.XmlViewer
                     return false;
                 }
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex)
             {
                 // WebException derives from InvalidOperationException, so server errors from
-                // GetResponse arrive here as well as the exception connectServer throws. This text
+                // GetResponse arrive here as well as the exception connectServer throws; so do
+                // other failures, such as a server address or key that does not parse. This text
                 // is compared exactly, so any change in the server's wording falls through to the
                 // general message.
                 if (ex.Message == "The remote server returned an error: (404) ProductKey not found")
