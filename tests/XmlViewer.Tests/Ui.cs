@@ -112,7 +112,7 @@ static class Ui
 
 	/// <summary>
 	/// Answers the next modal dialogs in order: each step gets the dialog (a Form, or Mono's
-	/// message box form) and returns the result that closes it.
+	/// message box form) and returns the result that closes it, or None to leave it open.
 	/// </summary>
 	public static List<string> Answer(params Func<Form, DialogResult>[] steps)
 	{
