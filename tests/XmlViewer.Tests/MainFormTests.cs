@@ -56,7 +56,7 @@ public class MainFormTests
 			Assert.Same(view.Model.RootNodes[0], view.SelectedNode);
 			Assert.StartsWith("Load time", Ui.Find<StatusStrip>(form).Single().Items["statusTime"].Text);
 
-			Ui.Open(form, path.ToUpperInvariant() == path ? path : path);
+			Ui.Open(form, path);
 			Assert.Single(Ui.Find<FastTreeView>(form));
 
 			Ui.Open(form, Ui.File("<root><open></root>", "bad.xml"));
@@ -192,7 +192,7 @@ public class MainFormTests
 	[Fact]
 	public void ContentPanePreviewsImagesAndSvg()
 	{
-		string png = System.Convert.ToBase64String(File.ReadAllBytes(Ui.File("", "x")).Length == 0 ? PngBytes() : null);
+		string png = System.Convert.ToBase64String(PngBytes());
 		string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='40' height='20'><rect width='40' height='20' fill='red'/></svg>";
 		using (MainForm form = Ui.NewForm())
 		{
