@@ -20,6 +20,8 @@ namespace Descriptors
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			var mainForm = new MainForm();
+			// The loader reports progress through Invoke, which needs the window handle.
+			IntPtr handle = mainForm.Handle;
 			// Only the first command-line argument is opened; any others are ignored.
 			if (args.Length > 0)
 				mainForm.OpenFileAsync(args[0]);
