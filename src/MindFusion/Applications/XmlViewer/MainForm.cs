@@ -2553,7 +2553,7 @@ namespace MindFusion.Applications.XmlViewer
             this.statusCancel.Size = new System.Drawing.Size(43, 18);
             this.statusCancel.Text = "Cancel";
             this.statusCancel.Visible = false;
-            this.statusCancel.Click += new System.EventHandler(this.OnCancel);
+            this.statusCancel.Control.Click += new System.EventHandler(this.OnCancel);
             // 
             // statusProgress
             // 
