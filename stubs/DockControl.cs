@@ -103,6 +103,18 @@ namespace MindFusion.UI.WinForms
 			paneColumn.Layout += OnPaneColumnLayout;
 		}
 
+		/// <summary>
+		/// When the form closes, its documents are closed first, so that a WindowClosing handler can
+		/// keep one, and with it the form.
+		/// </summary>
+		protected override void OnParentChanged(EventArgs e)
+		{
+			base.OnParentChanged(e);
+			Form form = Parent as Form;
+			if (form != null)
+				form.FormClosing += (s, a) => a.Cancel = documents.ToList().Any(item => !CloseItem(item));
+		}
+
 		/// <summary>Raised before an item closes; Confirm false keeps it.</summary>
 		public event EventHandler<ItemValidationEventArgs> WindowClosing;
 

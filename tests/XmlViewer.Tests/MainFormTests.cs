@@ -186,6 +186,15 @@ public class MainFormTests
 			Ui.Answer(Ui.Reply(DialogResult.No));
 			Ui.Click(form, "OnFileCloseAll");
 			Assert.Empty(Ui.Find<FastTreeView>(form));
+
+			// Exit asks too; Cancel keeps the program open
+			((Document)Ui.Open(form, Ui.File(Sample)).Model).IsModified = true;
+			Ui.Answer(Ui.Reply(DialogResult.Cancel));
+			Ui.Click(form, "OnFileExit");
+			Assert.True(form.Visible);
+			Ui.Answer(Ui.Reply(DialogResult.No));
+			Ui.Click(form, "OnFileExit");
+			Assert.True(form.IsDisposed || !form.Visible);
 		}
 	}
 
