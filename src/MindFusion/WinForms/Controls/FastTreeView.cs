@@ -439,14 +439,14 @@ namespace MindFusion.WinForms.Controls
                         if (node.Parent.IsExpanded)
                         {
                             int index = m_flatModel.IndexOf(node.Parent);
-                            // When the parent's parent is null, the parent is the model itself, so
-                            // the base index is 0. In every case the new row goes at the base
-                            // index plus move.
+                            // When the parent's parent is null, the parent is the model itself,
+                            // which has no row. The new row goes right after the row shown before
+                            // it, so rows of expanded earlier siblings are passed over.
                             if (node.Parent.Parent == null)
                                 index = 0;
                             if (index != -1)
                             {
-                                m_flatModel.Insert(index + move, node);
+                                m_flatModel.Insert(m_flatModel.IndexOf(node.GetPreviousVisibleNode()) + 1, node);
                                 UpdateVertScrollBar();
                             }
 
