@@ -1143,9 +1143,11 @@ namespace MindFusion.Applications.XmlViewer
                 {
                     // The node travels as serialized text and is always a copy. The drop side
                     // parses it through PasteSerializedXml.
-                    view.DoDragDrop(DocumentSerializer.Save(dragNode as Element), DragDropEffects.Copy);
-                    // Cleared so that one press starts only one drag.
+                    string data = DocumentSerializer.Save(dragNode as Element);
+                    // Cleared before the drag, so that one press starts only one drag even when
+                    // a mouse move reaches this handler while DoDragDrop runs.
                     dragNode = null;
+                    view.DoDragDrop(data, DragDropEffects.Copy);
                 }
             }
         }
