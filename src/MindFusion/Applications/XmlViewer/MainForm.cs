@@ -1580,7 +1580,7 @@ namespace MindFusion.Applications.XmlViewer
                     editCopyMenuItem.Enabled = true;
                     // Paste is offered only into an element, and only when the clipboard holds
                     // text.
-                    editPasteMenuItem.Enabled = ((Element)view.SelectedNode).Type == ElementType.Element && Clipboard.GetDataObject().GetDataPresent(typeof(string));
+                    editPasteMenuItem.Enabled = ((Element)view.SelectedNode).Type == ElementType.Element && Clipboard.GetDataObject()?.GetDataPresent(typeof(string)) == true;
                     bookmarkToggleMenuItem.Enabled = true;
                     // null means the node has no bookmark. Next and Previous stop only at
                     // bookmarks whose value is true.
@@ -1643,7 +1643,7 @@ namespace MindFusion.Applications.XmlViewer
                 return;
             }
 
-            if(!Clipboard.GetDataObject().GetDataPresent(typeof(string)))
+            if(Clipboard.GetDataObject()?.GetDataPresent(typeof(string)) != true)
             {
                 return;
             }
