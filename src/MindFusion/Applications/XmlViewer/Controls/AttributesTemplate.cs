@@ -85,8 +85,8 @@ namespace MindFusion.Applications.XmlViewer.Controls
 					foreach (Attribute attr in currentElement.Attributes)
 					{
 						// The full typed name, including any prefix, is compared with each
-						// attribute's Name.
-						if (attr.Name == attributeName)
+						// attribute's full name.
+						if (attr.FullName == attributeName)
 						{
 							attributeExists = false;
 							errors = "An attribute with the specified name already exists.";
@@ -155,7 +155,7 @@ namespace MindFusion.Applications.XmlViewer.Controls
 				// has changed the collection.
 				foreach (Attribute attr in currentElement.Attributes)
 				{
-					if (attr.Name == name)
+					if (attr.FullName == name)
 					{
 						bool result = currentElement.Attributes.Remove(attr);
 						if (currentElement.Document != null)
