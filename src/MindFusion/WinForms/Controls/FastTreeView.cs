@@ -429,6 +429,8 @@ namespace MindFusion.WinForms.Controls
                             int count = CountVisibleNodes(node, false);
                             m_flatModel.RemoveRange(index, count);
                             UpdateVertScrollBar();
+                            // The top row may have been among the deleted ones.
+                            UpdateTopVisibleNode();
                             Invalidate();
                             break;
                         }
