@@ -1692,6 +1692,8 @@ namespace MindFusion.Applications.XmlViewer
                         view.Model.SuspendNotifications = true;
                         DocumentLoader.Load(selected, stream, false, CancellationToken.None, null);
                         view.Model.SuspendNotifications = false;
+                        // The suspended notifications did not mark the document modified.
+                        selected.Document.IsModified = true;
 
                         selected.AssignIndices();
                         if(!selected.IsExpanded)
