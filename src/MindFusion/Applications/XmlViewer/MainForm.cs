@@ -1713,6 +1713,7 @@ namespace MindFusion.Applications.XmlViewer
                         selected.Children.RemoveAt(count);
                     }
                     selected.Document.SuspendNotifications = false;
+                    view.ResumeUpdates();
                     MessageBox.Show(this, string.Format("Unable to load Xml element. Operation has been reverted{0}Thrown exception: {1}", Environment.NewLine, ex.Message),
                         "XmlViewer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
