@@ -1143,9 +1143,11 @@ namespace MindFusion.Applications.XmlViewer
                 {
                     // The node travels as serialized text and is always a copy. The drop side
                     // parses it through PasteSerializedXml.
-                    view.DoDragDrop(DocumentSerializer.Save(dragNode as Element), DragDropEffects.Copy);
-                    // Cleared so that one press starts only one drag.
+                    string data = DocumentSerializer.Save(dragNode as Element);
+                    // Cleared before the drag, so that one press starts only one drag even when
+                    // a mouse move reaches this handler while DoDragDrop runs.
                     dragNode = null;
+                    view.DoDragDrop(data, DragDropEffects.Copy);
                 }
             }
         }
@@ -1642,7 +1644,7 @@ namespace MindFusion.Applications.XmlViewer
                 return;
             }
 
-            if(!Clipboard.GetDataObject().GetDataPresent(typeof(string)))
+            if(Clipboard.GetDataObject()?.GetDataPresent(typeof(string)) != true)
             {
                 return;
             }
@@ -1691,6 +1693,8 @@ namespace MindFusion.Applications.XmlViewer
                         view.Model.SuspendNotifications = true;
                         DocumentLoader.Load(selected, stream, false, CancellationToken.None, null);
                         view.Model.SuspendNotifications = false;
+                        // The suspended notifications did not mark the document modified.
+                        selected.Document.IsModified = true;
 
                         selected.AssignIndices();
                         if(!selected.IsExpanded)
@@ -1710,6 +1714,7 @@ namespace MindFusion.Applications.XmlViewer
                         selected.Children.RemoveAt(count);
                     }
                     selected.Document.SuspendNotifications = false;
+                    view.ResumeUpdates();
                     MessageBox.Show(this, string.Format("Unable to load Xml element. Operation has been reverted{0}Thrown exception: {1}", Environment.NewLine, ex.Message),
                         "XmlViewer", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
