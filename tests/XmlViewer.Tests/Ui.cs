@@ -10,6 +10,9 @@ using MindFusion.Applications.XmlViewer;
 using MindFusion.WinForms.Controls;
 using Xunit;
 
+// Windows Forms and the drawing libraries under it are used from one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Drives MainForm as a user would: calls its handlers, answers its dialogs and pumps messages.
 /// Settings go to a folder of the test run's own.
