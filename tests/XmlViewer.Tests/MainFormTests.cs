@@ -88,6 +88,60 @@ public class MainFormTests
 		}
 	}
 
+	static GridItem Row(PropertyGrid grid, string label)
+	{
+		GridItem top = grid.SelectedGridItem;
+		while (top.Parent != null)
+			top = top.Parent;
+		var rows = new System.Collections.Generic.List<GridItem>();
+		System.Action<GridItem> walk = null;
+		walk = item => { rows.Add(item); foreach (GridItem child in item.GridItems) walk(child); };
+		walk(top);
+		return rows.Single(r => r.Label == label);
+	}
+
+	[Fact]
+	public void AttributesPaneAddsRefusesRemovesAndEdits()
+	{
+		using (MainForm form = Ui.NewForm())
+		{
+			FastTreeView view = Ui.Open(form, Ui.File(Sample));
+			var document = (Document)view.Model;
+			Element root = Node(view, 2);
+			view.SelectedNode = root;
+			AttributesTemplate pane = Ui.Find<AttributesTemplate>(form).Single();
+			PropertyGrid grid = Ui.Find<PropertyGrid>(pane).Single();
+			Assert.Same(root.Attributes, grid.SelectedObject);
+
+			Ui.Answer(f => { Type(f, "_textName", "p:q"); return DialogResult.OK; });
+			Ui.Call(pane, "addButton_Click", pane, EventArgs.Empty);
+			Assert.Equal("p", root.Attributes["q"].NamespacePrefix);
+			Assert.True(document.IsModified);
+
+			// a duplicate name and an invalid name are refused with a message
+			foreach (string name in new[] { "p:q", "a", "1st" })
+			{
+				var asked = Ui.Answer(f => { Type(f, "_textName", name); return DialogResult.OK; }, Ui.Reply(DialogResult.OK));
+				Ui.Call(pane, "addButton_Click", pane, EventArgs.Empty);
+				Assert.Equal(2, asked.Count);
+			}
+			Assert.Equal(2, root.AttributeCount);
+
+			document.IsModified = false;
+			System.ComponentModel.TypeDescriptor.GetConverter(root.Attributes).GetProperties(root.Attributes)["a"].SetValue(root.Attributes, "2");
+			Assert.Equal("2", root.Attributes["a"].Value);
+			Assert.True(document.IsModified);
+
+			grid.SelectedGridItem = Row(grid, "p:q");
+			Ui.Answer(Ui.Reply(DialogResult.OK));
+			Ui.Call(pane, "removeButton_Click", pane, EventArgs.Empty);
+			Assert.Equal(new[] { "a" }, root.Attributes.Select(a => a.FullName));
+
+			Ui.Call(pane, "sortButton_Click", pane, EventArgs.Empty);
+			Assert.Equal(PropertySort.NoSort, grid.PropertySort);
+		}
+	}
+
 	[Fact]
 	public void InsertDeleteAndEditNodes()
 	{
@@ -145,8 +199,10 @@ public class MainFormTests
 			Assert.Equal(ElementType.Text, pasted.Type);
 			Assert.Equal(DocumentSerializer.Save(item), pasted.Value);
 
+			((Document)view.Model).IsModified = false;
 			Ui.Answer(Ui.Reply(DialogResult.Yes));
 			Ui.Call(form, "PasteSerializedXml", view, item, "<XmlViewer><a x='1'>t</a></XmlViewer>");
+			Assert.True(((Document)view.Model).IsModified);
 			Element wrapper = (Element)item.Children.Last();
 			Assert.Equal("XmlViewer", wrapper.Name);
 			Assert.Equal("1", ((Element)wrapper.Children[0]).Attributes["x"].Value);
@@ -156,6 +212,7 @@ public class MainFormTests
 			Ui.Answer(Ui.Reply(DialogResult.Yes), Ui.Reply(DialogResult.OK));
 			Ui.Call(form, "PasteSerializedXml", view, item, "<XmlViewer><a>");
 			Assert.Equal(count, item.ChildCount);
+			Assert.False(Ui.Field<bool>(view, "m_suspendUpdates"));
 		}
 	}
 

@@ -69,10 +69,14 @@ public class TreeViewTests
 			doc.Children.Add(new Element(ElementType.Comment) { Value = "end", Index = 1 });
 			AssertRows(view);
 
-			// deleting an expanded node takes its rows with it
+			// deleting an expanded node takes its rows with it, also when it is the top row
+			host.ClientSize = new System.Drawing.Size(300, 40);
+			view.ScrollPosition = 1;
+			Assert.Same(a, view.HitTest(50, 1));
 			r.Children.RemoveAt(0);
 			r.AssignIndices();
 			AssertRows(view);
+			Assert.NotNull(view.HitTest(50, 1).Parent);
 			Assert.Equal(view.Model.RootNodes.Count + r.ChildCount + b.ChildCount, Ui.Field<List<ITreeNode>>(view, "m_flatModel").Count);
 		}
 	}
@@ -96,6 +100,11 @@ public class TreeViewTests
 			Assert.Same(a, view.SelectedNode);
 			press(Keys.Down);
 			Assert.Same(Named(doc, "b"), view.SelectedNode);
+			// a click selects the row under the mouse, and the view keeps no device context
+			Ui.Call(view, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, view.GetNodeBounds(a).Top + 1, 0));
+			Assert.Same(a, view.SelectedNode);
+			System.GC.Collect();
+			System.GC.WaitForPendingFinalizers();
 			press(Keys.End);
 			Assert.Same(Named(doc, "c"), view.SelectedNode);
 			press(Keys.Up);

@@ -40,6 +40,10 @@ static class Ui
 
 	public static MainForm NewForm()
 	{
+		// answers a failed test left waiting must not answer this test's dialogs
+		foreach (var timer in timers)
+			timer.Stop();
+		timers.Clear();
 		var form = new MainForm();
 		form.Show();
 		return form;
@@ -135,8 +139,11 @@ static class Ui
 				timer.Stop();
 		};
 		timer.Start();
+		timers.Add(timer);
 		return seen;
 	}
+
+	static readonly List<System.Windows.Forms.Timer> timers = new List<System.Windows.Forms.Timer>();
 
 	public static Func<Form, DialogResult> Reply(DialogResult result)
 	{
