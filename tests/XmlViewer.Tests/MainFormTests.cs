@@ -116,6 +116,7 @@ public class MainFormTests
 			Ui.Answer(f => { Type(f, "_textName", "p:q"); return DialogResult.OK; });
 			Ui.Call(pane, "addButton_Click", pane, EventArgs.Empty);
 			Assert.Equal("p", root.Attributes["q"].NamespacePrefix);
+			Assert.Equal("", root.Attributes["q"].Value);
 			Assert.True(document.IsModified);
 
 			// a duplicate name and an invalid name are refused with a message
@@ -256,6 +257,24 @@ public class MainFormTests
 	}
 
 	[Fact]
+	public void CancellingTheSaveOnCloseKeepsTheDocument()
+	{
+		using (MainForm form = Ui.NewForm())
+		{
+			var document = (Document)Ui.Open(form, Ui.File(Sample)).Model;
+			document.IsModified = true;
+			// Yes to saving, then Cancel at the warning that only the tree is saved
+			Ui.Answer(Ui.Reply(DialogResult.Yes), Ui.Reply(DialogResult.Cancel));
+			Ui.Click(form, "OnFileClose");
+			Assert.Single(Ui.Find<FastTreeView>(form));
+			Ui.Answer(Ui.Reply(DialogResult.Yes), Ui.Reply(DialogResult.Cancel));
+			Ui.Click(form, "OnFileExit");
+			Assert.True(form.Visible);
+			Assert.True(document.IsModified);
+		}
+	}
+
+	[Fact]
 	public void ContentPanePreviewsImagesAndSvg()
 	{
 		string png = System.Convert.ToBase64String(PngBytes());
@@ -318,6 +337,19 @@ public class MainFormTests
 			Assert.Empty(Ui.Find<AttributesTemplate>(form));
 			Assert.Single(Ui.Find<ContentTemplate>(form));
 			Assert.EndsWith("second.xml", Ui.Field<ApplicationOptions>(form, "options").MruFiles[0]);
+		}
+	}
+
+	[Fact]
+	public void OptionsKeepAFontNameTheFontListLacks()
+	{
+		using (MainForm form = Ui.NewForm())
+		{
+			var options = Ui.Field<ApplicationOptions>(form, "options");
+			options.FontName = "No Such Font";
+			Ui.Answer(Ui.Reply(DialogResult.OK));
+			Ui.Click(form, "OnOptions");
+			Assert.Equal("No Such Font", options.FontName);
 		}
 	}
 

@@ -164,6 +164,36 @@ public class TreeViewTests
 	}
 
 	[Fact]
+	public void ShortcutKeysWorkAfterTheMenusClosed()
+	{
+		using (MainForm form = Ui.NewForm())
+		{
+			// opened with no document, the menus disable their items
+			foreach (ToolStripMenuItem menu in form.MainMenuStrip.Items.Cast<ToolStripItem>().Take(2))
+			{
+				menu.ShowDropDown();
+				menu.HideDropDown();
+			}
+			FastTreeView view = Ui.Open(form, Ui.File(Xml));
+			Document doc = (Document)view.Model;
+			// a key pressed in the tree goes up to the form, which hands it to the menu items
+			System.Action<Keys> press = key => Ui.Call(form, "ProcessCmdKey", Message.Create(view.Handle, 0x100, System.IntPtr.Zero, System.IntPtr.Zero), key);
+			foreach (Element e in new[] { Named(doc, "a"), Named(doc, "c") })
+			{
+				view.SelectedNode = e;
+				press(Keys.Control | Keys.F2);
+			}
+			press(Keys.F2);
+			Assert.Same(Named(doc, "a"), view.SelectedNode);
+
+			doc.IsModified = true;
+			Ui.Answer(Ui.Reply(DialogResult.OK));
+			press(Keys.Control | Keys.S);
+			Assert.False(doc.IsModified);
+		}
+	}
+
+	[Fact]
 	public void GoToLineSelectsTheNodeAtOrBeforeTheLine()
 	{
 		using (MainForm form = Ui.NewForm())

@@ -1294,6 +1294,16 @@ namespace MindFusion.Applications.XmlViewer
             fileCloseMenuItem.Enabled = view != null;
         }
 
+        private void OnMenuClosed(object sender, EventArgs e)
+        {
+            // A disabled item's shortcut does not fire, so the items that opening the menu
+            // disabled are enabled again; their handlers check for a view and a selection.
+            foreach(ToolStripItem item in ((ToolStripMenuItem)sender).DropDownItems)
+            {
+                item.Enabled = true;
+            }
+        }
+
         private void OnFileNew(object sender, EventArgs e)
         {
             Document document = Document.CreateNew(null);
@@ -2233,6 +2243,7 @@ namespace MindFusion.Applications.XmlViewer
             this.fileMenuItem.Size = new System.Drawing.Size(37, 20);
             this.fileMenuItem.Text = "&File";
             this.fileMenuItem.DropDownOpening += new System.EventHandler(this.OnSaveMenuOpening);
+            this.fileMenuItem.DropDownClosed += new System.EventHandler(this.OnMenuClosed);
             // 
             // fileNewMenuItem
             // 
@@ -2326,6 +2337,7 @@ namespace MindFusion.Applications.XmlViewer
             this.mainEditMenuItem.Size = new System.Drawing.Size(39, 20);
             this.mainEditMenuItem.Text = "Edit";
             this.mainEditMenuItem.DropDownOpening += new System.EventHandler(this.OnEditMenuOpening);
+            this.mainEditMenuItem.DropDownClosed += new System.EventHandler(this.OnMenuClosed);
             // 
             // editCopyMenuItem
             // 
@@ -2725,6 +2737,9 @@ namespace MindFusion.Applications.XmlViewer
                     {
                         // Yes saves before closing. No closes and discards the changes.
                         FileSave(doc, item.Content as FastTreeView);
+                        // A save that was cancelled or failed leaves the document modified and
+                        // the tab open.
+                        e.Confirm = !doc.IsModified;
                     }
                 }
             }

@@ -91,7 +91,7 @@ namespace MindFusion.Applications.XmlViewer
 				options.ShowAttributesInTree=generalTemplate.ShowAttributesInTree;
 				options.ShowCommentsInTree=generalTemplate.ShowCommentsInTree;
 
-				if(fontsColorsTemplate.FontName!=null)	// combobox is empty when it can not find a given font
+				if(!string.IsNullOrEmpty(fontsColorsTemplate.FontName))	// combobox is empty when it can not find a given font
 					options.FontName=fontsColorsTemplate.FontName;
 
 				options.FontSize=fontsColorsTemplate.FontSize;

@@ -109,7 +109,8 @@ namespace MindFusion.Applications.XmlViewer.Controls
 					currentElement.Attributes.Add(new Attribute
 					{
 						NamespacePrefix = prefix,
-						Name = attributeName
+						Name = attributeName,
+						Value = String.Empty
 					});
 					// The modified flag is set only when the element belongs to a document.
 					if (currentElement.Document != null)
