@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using MindFusion.Applications.XmlViewer;
 using Xunit;
 
@@ -58,6 +59,22 @@ public class FindTests
 		// the selected node is found again when it is the only match, and nothing else is
 		Assert.Same(other, Find("other", from: other));
 		Assert.Null(Find("nothing", next: false, from: other));
+	}
+
+	[Fact]
+	public void FindFormHidesOnTheUsersCloseAndLetsAnExitThrough()
+	{
+		using (var form = new FindForm())
+		{
+			form.Show();
+			var byUser = new FormClosingEventArgs(CloseReason.UserClosing, false);
+			Ui.Call(form, "OnClosing", byUser);
+			Assert.True(byUser.Cancel);
+			Assert.False(form.Visible);
+			var byExit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+			Ui.Call(form, "OnClosing", byExit);
+			Assert.False(byExit.Cancel);
+		}
 	}
 
 	[Fact]

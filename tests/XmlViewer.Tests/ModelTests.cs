@@ -91,7 +91,7 @@ public class ModelTests
 		Assert.False(doc.IsModified);
 		root.Children.Add(new Element(ElementType.Text));
 		root.Children.RemoveAt(0);
-		Assert.Equal(new[] { "Expanded 0", "Added 3", "Deleted 0" }, listener.Calls);
+		Assert.Equal(new[] { "Expanded 0", "Added 2", "Deleted 0" }, listener.Calls);
 		Assert.True(doc.IsModified);
 		Assert.Equal(1, modified);
 
@@ -106,11 +106,16 @@ public class ModelTests
 	[Fact]
 	public void NewDocumentHoldsOnlyTheDeclarationAndIsNotModified()
 	{
-		Document doc = Document.CreateNew(null);
+		var listener = new Listener();
+		Document doc = Document.CreateNew(listener);
 		Element decl = Child(doc, 0);
 		Assert.Equal(ElementType.XmlDeclaration, decl.Type);
 		Assert.Equal("1.0", decl.Attributes["version"].Value);
 		Assert.False(doc.IsModified);
+		// the listener hears the changes made after the document was set up
+		Assert.Empty(listener.Calls);
+		doc.Children.Add(new Element(ElementType.Comment));
+		Assert.Equal(new[] { "Added 1" }, listener.Calls);
 		Assert.Throws<InvalidOperationException>(() => Document.CreateNew(null).Children.Add(decl));
 	}
 

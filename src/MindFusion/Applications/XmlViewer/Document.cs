@@ -14,7 +14,8 @@ namespace MindFusion.Applications.XmlViewer
 
 		public static Document CreateNew(IModelChangeListener changeListener)
 		{
-			// Built without a listener so the setup raises no change notifications.
+			// Built without a listener so the setup raises no change notifications; the listener
+			// is attached once the document is ready.
 			Document doc = new Document(null);
 			Element declElement = new Element(ElementType.XmlDeclaration)
 			{
@@ -38,6 +39,7 @@ namespace MindFusion.Applications.XmlViewer
 			// Adding the declaration marked the document modified; a new document starts clean.
 			// The Modified event is raised only on a change of state.
 			doc.IsModified = false;
+			doc.ChangeListener = changeListener;
 			return doc;
 		}
 

@@ -31,14 +31,19 @@ namespace MindFusion.Applications.XmlViewer
 		}
 
 		/// <summary>
-		/// Cancelling the close keeps the instance and its settings alive for reuse. Call Dispose
-		/// to really release it.
+		/// Cancelling a close by the user keeps the instance and its settings alive for reuse. An
+		/// exit, a shutdown or the owner's close goes through. Call Dispose to really release it.
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
-			// do not allow the form to close, just hide it
-			Hide();
-			e.Cancel = true;
+			// do not allow the user to close the form, just hide it; a close that gives no reason
+			// is taken as the user's
+			FormClosingEventArgs closing = e as FormClosingEventArgs;
+			if (closing == null || closing.CloseReason == CloseReason.UserClosing)
+			{
+				Hide();
+				e.Cancel = true;
+			}
 
 			base.OnClosing(e);
 		}

@@ -542,6 +542,8 @@ namespace MindFusion.Applications.XmlViewer
             }
 
             loadingTimer.Stop();
+            // A failed or cancelled load leaves the stream open, so it is closed here too.
+            stream.Close();
             statusMessage.Text = errorInfo;
             if (error)
             { 
@@ -899,9 +901,11 @@ namespace MindFusion.Applications.XmlViewer
 
             ContentTemplate template = contentDockItem.Content as ContentTemplate;
             // The old preview is cleared and pending preview tasks are cancelled, so a slow
-            // earlier result is not shown for the new node.
+            // earlier result is not shown for the new node. The tasks remove their own tokens
+            // from pool threads, so the list is locked at each use.
             template.SetContent(null);
 
+            lock (contentLoadingTokens)
             if (contentLoadingTokens.Count > 0)
             {
                 foreach (var token in contentLoadingTokens)
@@ -947,9 +951,9 @@ namespace MindFusion.Applications.XmlViewer
                             {
                                 template.SetContent(svg.DrawImage(svg.GetBounds())); 
                             }
-                            contentLoadingTokens.Remove(contentLoadingToken);                            
+                            lock (contentLoadingTokens) contentLoadingTokens.Remove(contentLoadingToken);
                         }, contentLoadingToken.Token);
-                        contentLoadingTokens.Add(contentLoadingToken);
+                        lock (contentLoadingTokens) contentLoadingTokens.Add(contentLoadingToken);
                         // Returning here means an svg root is never also tried as base64.
                         return;
                     }
@@ -981,9 +985,9 @@ namespace MindFusion.Applications.XmlViewer
                             {
                                 template.SetContent(svg.DrawImage(svg.GetBounds()));
                             }
-                            bool removed = contentLoadingTokens.Remove(contentLoadingToken);
+                            lock (contentLoadingTokens) contentLoadingTokens.Remove(contentLoadingToken);
                         }, contentLoadingToken.Token);
-                        contentLoadingTokens.Add(contentLoadingToken);
+                        lock (contentLoadingTokens) contentLoadingTokens.Add(contentLoadingToken);
                         return;
                         
                     }
@@ -1007,17 +1011,20 @@ namespace MindFusion.Applications.XmlViewer
                                     template.SetContent(Image.FromStream(stream));
                                 }
                             }
-                            finally
+                            catch
                             {
+                                // The image reads from the stream for as long as it lives, so the
+                                // stream is closed only when no image was made of it.
                                 stream.Close();
+                                throw;
                             }
-                            contentLoadingTokens.Remove(contentLoadingToken);
+                            lock (contentLoadingTokens) contentLoadingTokens.Remove(contentLoadingToken);
                         }
                         catch
                         {
                         }
                     }, contentLoadingToken.Token);
-                    contentLoadingTokens.Add(contentLoadingToken);
+                    lock (contentLoadingTokens) contentLoadingTokens.Add(contentLoadingToken);
                 }
             }
         }
@@ -1402,19 +1409,22 @@ namespace MindFusion.Applications.XmlViewer
                 }
             }
 
-            using(FileStream fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Read))
+            // The document is serialized to memory first, so a failure leaves an existing file as
+            // it was.
+            using(MemoryStream buffer = new MemoryStream())
             {
                 try
                 {
-                    DocumentSerializer.Save(document, fileStream);
+                    DocumentSerializer.Save(document, buffer);
                 }
                 catch(Exception ex)
                 {
                     this.statusMessage.Text = ex.Message;
                     this.statusMessage.BackColor = Color.Red;
-                    fileStream.Close();
+                    buffer.Close();
                     return;
                 }                
+                File.WriteAllBytes(fileName, buffer.ToArray());
                 // UriSource, the tab header and the tab Id change to the new path only after
                 // serialization succeeded.
                 document.UriSource = fileName;
@@ -1428,8 +1438,8 @@ namespace MindFusion.Applications.XmlViewer
                     dockControl.Invalidate();
                 }
 
-                fileStream.Flush();
-                fileStream.Close();
+                buffer.Flush();
+                buffer.Close();
             }
         }
 

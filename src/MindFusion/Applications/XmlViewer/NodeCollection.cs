@@ -17,9 +17,9 @@ namespace MindFusion.Applications.XmlViewer
 		public void Add(MindFusion.WinForms.Controls.ITreeNode item)
 		{
 			baseCollection.Add(item);
-			// Count is taken after adding, so the reported index is one past the new item's
-			// position, e.g. 1 for the first child.
-			owner.AttachChild(baseCollection.Count, item);
+			// Count is taken after adding, so the new item's position is one less, e.g. 0 for the
+			// first child.
+			owner.AttachChild(baseCollection.Count - 1, item);
 		}
 
 

@@ -125,6 +125,7 @@ namespace MindFusion.Applications.XmlViewer.Controls
 					MessageBox.Show(this, errors, "Xml Viewer", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
+			dialog.Dispose();
 		}
 
 		private void removeButton_Click(object sender, EventArgs e)
