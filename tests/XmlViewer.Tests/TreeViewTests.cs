@@ -124,6 +124,67 @@ public class TreeViewTests
 	}
 
 	[Fact]
+	public void ScrollingKeepsToTheRowsShown()
+	{
+		using (var host = new Form())
+		{
+			Document doc = ModelTests.Load(Xml);
+			FastTreeView view = NewView(host, doc);
+			host.ClientSize = new System.Drawing.Size(300, 40);
+			Named(doc, "b").IsExpanded = false;
+			view.ScrollPosition = 2;
+			// a node under a collapsed parent has no row to bring into view
+			Assert.False(view.BringIntoView(Named(doc, "b1")));
+			Assert.Equal(2, view.ScrollPosition);
+			// a new model starts at its top
+			view.Model = ModelTests.Load(Xml);
+			Assert.Equal(0, view.ScrollPosition);
+		}
+	}
+
+	[Fact]
+	public void HeldButtonStopsRepeatingWhenItLosesTheFocus()
+	{
+		using (var host = new Form())
+		{
+			var button = new MindFusion.WinForms.Controls.Button();
+			var other = new TextBox { Top = 40 };
+			host.Controls.Add(button);
+			host.Controls.Add(other);
+			host.Show();
+			int downs = 0;
+			button.Down += (s, e) => downs++;
+			Ui.Call(button, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+			other.Focus();
+			System.DateTime end = System.DateTime.Now.AddMilliseconds(600);
+			Ui.WaitFor(() => System.DateTime.Now > end);
+			Assert.Equal(1, downs);
+		}
+	}
+
+	[Fact]
+	public void FormattedTextIsMeasuredOverEveryRunAndLine()
+	{
+		System.Drawing.Size expected, measured;
+		using (var bitmap = new System.Drawing.Bitmap(10, 10))
+		using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+		{
+			System.IntPtr hdc = graphics.GetHdc();
+			using (var dc = new MindFusion.Drawing.DeviceContext(hdc))
+			{
+				var text = new MindFusion.Drawing.FormattedText();
+				text.Runs.Add(new MindFusion.Drawing.Run { Text = "ab" });
+				text.Runs.Add(new MindFusion.Drawing.Run { Text = "cd\nef" });
+				string font = Control.DefaultFont.Name;
+				expected = dc.MeasureString("abcd\nef", font, 10, System.Drawing.FontStyle.Regular);
+				measured = dc.MeasureFormattedText(text, font, 10, System.Drawing.FontStyle.Regular);
+			}
+			graphics.ReleaseHdc(hdc);
+		}
+		Assert.Equal(expected, measured);
+	}
+
+	[Fact]
 	public void BookmarksToggleDisableStepAndClear()
 	{
 		using (MainForm form = Ui.NewForm())

@@ -56,10 +56,12 @@ namespace MindFusion.Drawing
 
 		public void Dispose()
 		{
-			// deselect current font object
+			// deselect current font object; one that the cache does not hold is deleted here
 			if (currentFont != null)
 			{
-				Interop.SelectObject(dc, currentFont.Value);
+				IntPtr selectedFont = Interop.SelectObject(dc, currentFont.Value);
+				if (!fonts.ContainsKey(currFont))
+					Interop.DeleteObject(selectedFont);
 				currentFont = null;
 			}
 
@@ -466,11 +468,11 @@ namespace MindFusion.Drawing
 						else
 							++i;
 
-						// Wrapping stopped before all lines were processed, so the caller is told
-						// the text was truncated.
+						// Wrapping stops at maxWrapLines; the caller is told the text was truncated
+						// when lines remain past it.
 						if (i >= maxWrapLines)
 						{
-							allLinesFit = false;
+							allLinesFit = sizes.Count <= maxWrapLines;
 							break;
 						}
 					}
@@ -524,7 +526,7 @@ namespace MindFusion.Drawing
 
 		public Size MeasureFormattedText(FormattedText text, string fontName, float fontSize, FontStyle fontStyle)
 		{
-			return MeasureFormattedText(text, fontName, fontSize, fontStyle, Int32.MaxValue, false, 0);
+			return MeasureFormattedText(text, fontName, fontSize, fontStyle, Int32.MaxValue, false, Int32.MaxValue);
 		}
 
 		public Size MeasureFormattedText(FormattedText text, string fontName, float fontSize, FontStyle fontStyle, int maxWidth, bool wrapText, int maxWrapLines)

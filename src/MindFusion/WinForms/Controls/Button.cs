@@ -223,12 +223,13 @@ namespace MindFusion.WinForms.Controls
 		protected override void OnLostFocus(System.EventArgs e)
 		{
 			base.OnLostFocus(e);
-			// Losing focus mid-press (for example another window activating) drops capture and the
-			// pushed state so the button does not stay drawn as pressed. The repeat timer is not
-			// stopped here.
+			// Losing focus mid-press (for example another window activating) drops capture, the
+			// pushed state and the repeat timer so the button does not stay drawn as pressed or
+			// keep raising Down.
 			Capture = false;
 			state &= ~ButtonStates.Pushed;
 			Invalidate();
+			auto.Stop();
 		}
 
 		/// <inheritdoc />

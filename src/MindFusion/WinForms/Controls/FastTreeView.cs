@@ -192,6 +192,7 @@ namespace MindFusion.WinForms.Controls
                 while (pos <= ClientRectangle.Height);
             }
             gr.ReleaseHdc(hdc);
+            gr.Dispose();
 
             return bounds;
         }
@@ -967,13 +968,18 @@ namespace MindFusion.WinForms.Controls
 
                     ITreeNode next = curr.GetNextVisibleNode();
                     if (next == null)
+                    {
+                        // below the last node nothing is hit
+                        curr = null;
                         break;
+                    }
 
                     curr = next;
                 }
                 while (pos <= ClientRectangle.Height);
             }
             gr.ReleaseHdc(hdc);
+            gr.Dispose();
 
             return curr;
         }
@@ -1033,6 +1039,7 @@ namespace MindFusion.WinForms.Controls
 
                 }
                 gr.ReleaseHdc(hdc);
+                gr.Dispose();
             }
             else
             {
@@ -1186,7 +1193,8 @@ namespace MindFusion.WinForms.Controls
             int topVisibleNodeIndex = m_flatModel.BinarySearch(m_topVisibleNode, TreeNodeComparer.Instance);
             int lastVisibleNodeIndex = m_flatModel.BinarySearch(GetLastVisibleNode(), TreeNodeComparer.Instance);
 
-            if (nodeIndex == -1 || topVisibleNodeIndex == -1 || lastVisibleNodeIndex == -1)
+            // A node missing from the list gives a negative complement, not only -1.
+            if (nodeIndex < 0 || topVisibleNodeIndex < 0 || lastVisibleNodeIndex < 0)
                 return false;
 
             // scroll up
@@ -1348,6 +1356,7 @@ namespace MindFusion.WinForms.Controls
                 }
             }
             gr.ReleaseHdc(hdc);
+            gr.Dispose();
             if (getNextNode)
                 return node;
 
@@ -1538,6 +1547,7 @@ namespace MindFusion.WinForms.Controls
                 m_flatModel = null;
                 m_selectedNode = null;
                 m_bookmarks.Clear();
+                m_vertScroll.Value = 0;
 
                 UpdateVertScrollBar();
                 Invalidate();
