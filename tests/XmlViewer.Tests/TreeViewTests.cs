@@ -7,8 +7,8 @@ using MindFusion.WinForms.Controls;
 using Xunit;
 
 /// <summary>
-/// FastTreeView over a loaded document, as MainForm sets it up: its rows, keys, bookmarks and
-/// Go To line.
+/// FastTreeView over a loaded document, as MainForm sets it up: its rows, keys, scrolling, the
+/// measuring and buttons it rests on, bookmarks and Go To line.
 /// </summary>
 public class TreeViewTests
 {
