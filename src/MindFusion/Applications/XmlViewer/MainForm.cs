@@ -1421,7 +1421,6 @@ namespace MindFusion.Applications.XmlViewer
                 {
                     this.statusMessage.Text = ex.Message;
                     this.statusMessage.BackColor = Color.Red;
-                    buffer.Close();
                     return;
                 }                
                 File.WriteAllBytes(fileName, buffer.ToArray());
@@ -1437,9 +1436,6 @@ namespace MindFusion.Applications.XmlViewer
                     item.Id = fileName;
                     dockControl.Invalidate();
                 }
-
-                buffer.Flush();
-                buffer.Close();
             }
         }
 
