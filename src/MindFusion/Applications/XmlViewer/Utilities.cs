@@ -246,8 +246,8 @@ namespace MindFusion.Applications.XmlViewer
 
             // CreateAttribute and VerifyName throw on an invalid name; that exception is how the
             // caller is told the name is invalid.
-            XmlAttribute attr = m_Document.CreateAttribute(name);
-            string name2 = XmlConvert.VerifyName(name);
+            m_Document.CreateAttribute(name);
+            XmlConvert.VerifyName(name);
         }
         static string[] s_Escapes;
         static char[] s_EscapeChars;
