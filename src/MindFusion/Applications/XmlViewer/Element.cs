@@ -238,7 +238,7 @@ namespace MindFusion.Applications.XmlViewer
 			get
 			{
 				// Walks to the root; returns null when the root is not a Document.
-				ITreeNode parent = this as ITreeNode;
+				ITreeNode parent = this;
 				while (parent.Parent != null)
 				{
 					parent = parent.Parent;
