@@ -175,7 +175,7 @@ namespace MindFusion.Applications.XmlViewer
             {
                 if (create)
                 {
-                    DirectoryInfo di = Directory.CreateDirectory(dir);
+                    Directory.CreateDirectory(dir);
                 }
                 else
                 {
@@ -508,7 +508,7 @@ namespace MindFusion.Applications.XmlViewer
                 document = DocumentLoader.Load(stream, options.ExpandOnLoad, token,                    
                     new UpdateCallback(delegate(int value)
                     {
-                        object result = Invoke(new SetValueDelegate(SetStatusValue), value);
+                        Invoke(new SetValueDelegate(SetStatusValue), value);
                     }));
 
                 document.UriSource = fileName;
@@ -928,7 +928,7 @@ namespace MindFusion.Applications.XmlViewer
                     if(selected.Name == "svg")
                     {
                         var contentLoadingToken = new CancellationTokenSource();
-                        Task t = Task.Run(() =>
+                        Task.Run(() =>
                         {
                             XmlDocument doc = new XmlDocument();
                             // With no resolver, external DTDs and entities are not fetched while
@@ -966,7 +966,7 @@ namespace MindFusion.Applications.XmlViewer
                     if (selected.Value.StartsWith("<svg"))
                     {
                         var contentLoadingToken = new CancellationTokenSource();
-                        Task t = Task.Run(() =>
+                        Task.Run(() =>
                         {
                             XmlDocument doc = new XmlDocument();
                             doc.XmlResolver = null;
@@ -974,7 +974,7 @@ namespace MindFusion.Applications.XmlViewer
                             var svg = new SvgContent();
                             try
                             {
-                                System.Drawing.Image i = svg.LoadImage(doc, new RectangleF(0f, 0f, 1f, 1f));    // small bounds
+                                svg.LoadImage(doc, new RectangleF(0f, 0f, 1f, 1f));    // small bounds
                             }
                             catch
                             {
@@ -1339,7 +1339,7 @@ namespace MindFusion.Applications.XmlViewer
             openFileDialog.Filter = "XML documents(*.xml;*.xhtml;*.rdf;*.config;*.xaml)|*.xml;*.xhtml;*.rdf;*.config;*.xaml|All files(*.*)|*.*";
             if(openFileDialog.ShowDialog(this) == DialogResult.OK)
             {
-                var result = await OpenFileAsync(openFileDialog.FileName);
+                await OpenFileAsync(openFileDialog.FileName);
             }
         }
 
@@ -1504,7 +1504,7 @@ namespace MindFusion.Applications.XmlViewer
             {
                 if(view.Tag != null)
                 {
-                    bool result = dockControl.CloseItem((DockItem)view.Tag);
+                    dockControl.CloseItem((DockItem)view.Tag);
                 }
             }
         }
@@ -1515,7 +1515,7 @@ namespace MindFusion.Applications.XmlViewer
             {
                 if (item.Content is FastTreeView)
                 {
-                    bool result = dockControl.CloseItem(item);
+                    dockControl.CloseItem(item);
                 }
             }
         }
@@ -1700,7 +1700,7 @@ namespace MindFusion.Applications.XmlViewer
                         StreamWriter writer = new StreamWriter(stream);
                         writer.Write(data);
                         writer.Flush();
-                        long pos = stream.Seek(0, SeekOrigin.Begin);
+                        stream.Seek(0, SeekOrigin.Begin);
 
                         view.SuspendUpdates();
                         // Notifications are suspended while the loader appends children, so the
@@ -1832,7 +1832,7 @@ namespace MindFusion.Applications.XmlViewer
             {
                 view.SelectedNode = node;
                 view.ExpandTo(node);
-                bool visible = view.BringIntoView(node);
+                view.BringIntoView(node);
             }
             else
             {
@@ -1889,7 +1889,7 @@ namespace MindFusion.Applications.XmlViewer
             {
                 view.SelectedNode = node;
                 view.ExpandTo(node);
-                bool visible = view.BringIntoView(node);
+                view.BringIntoView(node);
             }
         }
 
@@ -1950,7 +1950,7 @@ namespace MindFusion.Applications.XmlViewer
             Element stylesheetElement = null;
             // ForEach stops when the callback returns false, so the first processing instruction
             // whose name contains "xml-stylesheet" wins.
-            bool done = document.ForEach(
+            document.ForEach(
                 delegate(Element element)
                 {
                     if(element.Type == ElementType.ProcessingInstruction)
@@ -1978,7 +1978,7 @@ namespace MindFusion.Applications.XmlViewer
             }
             Document document = view.Model as Document;
             Element stylesheetElement = null;
-            bool done = document.ForEach(
+            document.ForEach(
                 delegate(Element element)
                 {
                     if(element.Type == ElementType.ProcessingInstruction)
@@ -2059,7 +2059,7 @@ namespace MindFusion.Applications.XmlViewer
         {
             if (viewAttributesMenuItem.Checked)
             {
-                bool result = dockControl.CloseItem(this.attributesDockItem);
+                dockControl.CloseItem(this.attributesDockItem);
             }
             else
             {
@@ -2071,7 +2071,7 @@ namespace MindFusion.Applications.XmlViewer
         {
             if (viewContentMenuItem.Checked)
             {
-                bool result = dockControl.CloseItem(this.contentDockItem);
+                dockControl.CloseItem(this.contentDockItem);
             }
             else
             {
