@@ -1133,8 +1133,7 @@ namespace MindFusion.Applications.XmlViewer
 
         private void OnMouseDown(object sender, MouseEventArgs e)
         {
-            ITreeNode node = (sender as FastTreeView).HitTest(e.X, e.Y);
-            dragNode = node;
+            dragNode = (sender as FastTreeView).HitTest(e.X, e.Y);
             dragPoint = new Point(e.X, e.Y);
         }
 
