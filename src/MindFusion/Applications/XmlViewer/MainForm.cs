@@ -1200,18 +1200,18 @@ namespace MindFusion.Applications.XmlViewer
                 return;
             }
 
-            bool moveRelative = false;
+            bool hasText = false;
             try
             {
                 // For some foreign data objects GetDataPresent throws InvalidCastException. That
                 // case is treated as "no text".
-                moveRelative = e.Data.GetDataPresent(DataFormats.UnicodeText);
+                hasText = e.Data.GetDataPresent(DataFormats.UnicodeText);
             }
             catch (System.InvalidCastException)
             {
             }
 
-            if (!moveRelative)
+            if (!hasText)
             {
                 e.Effect = DragDropEffects.None;
                 return;
