@@ -1184,13 +1184,13 @@ namespace MindFusion.Applications.XmlViewer
                 // Within 40 pixels of the top edge the view scrolls 1 per DragOver event, and
                 // within 20 pixels it scrolls 10, so it moves faster near the edge. The bottom
                 // edge works the same way.
-                int scrollDown = p.Y < 20 ? 10 : 1;
-                view.ScrollPosition -= scrollDown;
+                int scrollUp = p.Y < 20 ? 10 : 1;
+                view.ScrollPosition -= scrollUp;
             }
             else if(p.Y > view.Bounds.Height - 40)
             {
-                int scrollUp = p.Y > view.Bounds.Height - 20 ? 10 : 1;
-                view.ScrollPosition += scrollUp;
+                int scrollDown = p.Y > view.Bounds.Height - 20 ? 10 : 1;
+                view.ScrollPosition += scrollDown;
             }
 
             view.HighlightedNode = view.HitTest(p.X, p.Y);
