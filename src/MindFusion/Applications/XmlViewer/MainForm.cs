@@ -1992,7 +1992,7 @@ namespace MindFusion.Applications.XmlViewer
                 }
             );
 
-            string xszFileName = string.Empty;
+            string xslFileName = string.Empty;
             if(stylesheetElement != null)
             {
                 var type = stylesheetElement.Attributes["type"];
@@ -2005,29 +2005,29 @@ namespace MindFusion.Applications.XmlViewer
                     // relative.
                     if(type.Value == "text/xsl")
                     {
-                        xszFileName = href.Value;
+                        xslFileName = href.Value;
                     }
                 }
             }
 
-            if(!string.IsNullOrEmpty(xszFileName))
+            if(!string.IsNullOrEmpty(xslFileName))
             {
-                if(!System.IO.Path.IsPathRooted(xszFileName))
+                if(!System.IO.Path.IsPathRooted(xslFileName))
                 {
                     if(!string.IsNullOrEmpty(document.UriSource))
                     {
-                        xszFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(document.UriSource), xszFileName);
+                        xslFileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(document.UriSource), xslFileName);
                     }
                 }
                 
-                if(!File.Exists(xszFileName))
+                if(!File.Exists(xslFileName))
                 {
-                    this.statusMessage.Text = string.Format("XSLT file '{0}' not found", xszFileName);
+                    this.statusMessage.Text = string.Format("XSLT file '{0}' not found", xslFileName);
                     this.statusMessage.BackColor = Color.Red;	
                     return;
                 }
             
-                ApplyXslTransform(document, xszFileName);
+                ApplyXslTransform(document, xslFileName);
             }
         }
 
