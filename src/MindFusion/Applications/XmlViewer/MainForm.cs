@@ -30,7 +30,7 @@ namespace MindFusion.Applications.XmlViewer
         private ToolStripMenuItem fileSaveAsMenuItem;
         private ToolStripMenuItem fileCloseMenuItem;
         private ToolStripMenuItem fileCloseAllMenuItem;
-        private ToolStripSeparator fileExit1MenuItem;
+        private ToolStripSeparator fileCloseAllSeparator;
         private ToolStripMenuItem fileOpenRecentMenuItem;
         private ToolStripSeparator fileOpenRecentSeparator;
         private ToolStripMenuItem fileExitMenuItem;
@@ -2167,7 +2167,7 @@ namespace MindFusion.Applications.XmlViewer
             this.fileSaveAsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.fileCloseMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.fileCloseAllMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.fileExit1MenuItem = new System.Windows.Forms.ToolStripSeparator();
+            this.fileCloseAllSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.fileOpenRecentMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.fileOpenRecentSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.fileExitMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -2240,7 +2240,7 @@ namespace MindFusion.Applications.XmlViewer
             this.fileSaveAsMenuItem,
             this.fileCloseMenuItem,
             this.fileCloseAllMenuItem,
-            this.fileExit1MenuItem,
+            this.fileCloseAllSeparator,
             this.fileOpenRecentMenuItem,
             this.fileOpenRecentSeparator,
             this.fileExitMenuItem});
@@ -2295,10 +2295,10 @@ namespace MindFusion.Applications.XmlViewer
             this.fileCloseAllMenuItem.Text = "Close All";
             this.fileCloseAllMenuItem.Click += new System.EventHandler(this.OnFileCloseAll);
             // 
-            // fileExit1MenuItem
+            // fileCloseAllSeparator
             // 
-            this.fileExit1MenuItem.Name = "fileExit1MenuItem";
-            this.fileExit1MenuItem.Size = new System.Drawing.Size(152, 6);
+            this.fileCloseAllSeparator.Name = "fileExit1MenuItem";
+            this.fileCloseAllSeparator.Size = new System.Drawing.Size(152, 6);
             // 
             // fileOpenRecentMenuItem
             // 
