@@ -77,8 +77,8 @@ namespace MindFusion.WinForms.Controls
 
 		private System.Windows.Forms.Label m_findWhatLabel;
 		private System.Windows.Forms.ComboBox m_searchHistory;
-		private System.Windows.Forms.Button button1;
-		private System.Windows.Forms.Button button2;
+		private System.Windows.Forms.Button m_findNextButton;
+		private System.Windows.Forms.Button m_findPreviousButton;
 		private System.Windows.Forms.CheckBox m_matchCase;
 		private System.Windows.Forms.CheckBox m_matchWholeWord;
 		private System.Windows.Forms.Label m_searchInLabel;
@@ -90,8 +90,8 @@ namespace MindFusion.WinForms.Controls
 		{
 			this.m_findWhatLabel = new System.Windows.Forms.Label();
 			this.m_searchHistory = new System.Windows.Forms.ComboBox();
-			this.button1 = new System.Windows.Forms.Button();
-			this.button2 = new System.Windows.Forms.Button();
+			this.m_findNextButton = new System.Windows.Forms.Button();
+			this.m_findPreviousButton = new System.Windows.Forms.Button();
 			this.m_matchCase = new System.Windows.Forms.CheckBox();
 			this.m_matchWholeWord = new System.Windows.Forms.CheckBox();
 			this.m_searchInLabel = new System.Windows.Forms.Label();
@@ -115,23 +115,23 @@ namespace MindFusion.WinForms.Controls
 			this.m_searchHistory.Size = new System.Drawing.Size(340, 21);
 			this.m_searchHistory.TabIndex = 0;
 			// 
-			// button1
+			// m_findNextButton
 			// 
-			this.button1.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-			this.button1.Location = new System.Drawing.Point(356, 25);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(90, 23);
-			this.button1.TabIndex = 1;
-			this.button1.Text = "Find Next";
+			this.m_findNextButton.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+			this.m_findNextButton.Location = new System.Drawing.Point(356, 25);
+			this.m_findNextButton.Name = "button1";
+			this.m_findNextButton.Size = new System.Drawing.Size(90, 23);
+			this.m_findNextButton.TabIndex = 1;
+			this.m_findNextButton.Text = "Find Next";
 			// 
-			// button2
+			// m_findPreviousButton
 			// 
-			this.button2.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-			this.button2.Location = new System.Drawing.Point(356, 54);
-			this.button2.Name = "button2";
-			this.button2.Size = new System.Drawing.Size(90, 23);
-			this.button2.TabIndex = 2;
-			this.button2.Text = "Find Previous";
+			this.m_findPreviousButton.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+			this.m_findPreviousButton.Location = new System.Drawing.Point(356, 54);
+			this.m_findPreviousButton.Name = "button2";
+			this.m_findPreviousButton.Size = new System.Drawing.Size(90, 23);
+			this.m_findPreviousButton.TabIndex = 2;
+			this.m_findPreviousButton.Text = "Find Previous";
 			// 
 			// m_matchCase
 			// 
@@ -186,8 +186,8 @@ namespace MindFusion.WinForms.Controls
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.Controls.Add(this.m_findWhatLabel);
 			this.Controls.Add(this.m_searchHistory);
-			this.Controls.Add(this.button1);
-			this.Controls.Add(this.button2);
+			this.Controls.Add(this.m_findNextButton);
+			this.Controls.Add(this.m_findPreviousButton);
 			this.Controls.Add(this.m_matchCase);
 			this.Controls.Add(this.m_matchWholeWord);
 			this.Controls.Add(this.m_searchInLabel);
