@@ -367,7 +367,7 @@ namespace MindFusion.WinForms.Controls
             m_topVisibleNode = GetLastVisibleModelNode();
         }
 
-        void IModelChangeListener.NotifyChanged(ITreeNode node, NodeChangeType type, int move)
+        void IModelChangeListener.NotifyChanged(ITreeNode node, NodeChangeType type, int nodeIndex)
         {
             // Notifications are ignored while updates are suspended. ResumeUpdates rebuilds the
             // flat model completely by setting it to null.
