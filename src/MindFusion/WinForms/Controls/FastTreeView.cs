@@ -255,7 +255,7 @@ namespace MindFusion.WinForms.Controls
 
                 // draw tree nodes from the top visible node downwards
                 ITreeNode curr = m_topVisibleNode;
-                int counter = -1;
+                int lastLineNumber = -1;
 
                 while (curr != null)
                 {
@@ -276,9 +276,9 @@ namespace MindFusion.WinForms.Controls
                     if (ShowLineNumbers)
                     {
                         // A line number is drawn only on the first of consecutive rows that share
-                        // the same number. counter starts at -1, so the first row always gets one
+                        // the same number. lastLineNumber starts at -1, so the first row always gets one
                         // as long as line numbers are not negative.
-                        if (curr.LineNumber != counter)
+                        if (curr.LineNumber != lastLineNumber)
                         {
                             Rectangle lineNumberBounds = new Rectangle(
                                 client.X - LineNumberAreaWidth,
@@ -296,7 +296,7 @@ namespace MindFusion.WinForms.Controls
                                 LineNumberTextColor,
                                 lineNumberBounds, HorizontalAlignment.Right, VerticalAlignment.Top);
 
-                            counter = curr.LineNumber;
+                            lastLineNumber = curr.LineNumber;
                         }
                     }
 
