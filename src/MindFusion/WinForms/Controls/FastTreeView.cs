@@ -692,8 +692,8 @@ namespace MindFusion.WinForms.Controls
                     // row. The dots then keep the same phase from row to row. For example, with
                     // bounds.Y 20 and row height 15 the line sits at 27, which is odd, so it
                     // starts one pixel to the right.
-                    int nodeX = (bounds.Y + m_rowHeight / 2) % 2;
-                    dc.DrawLine(x + nodeX, bounds.Y + m_rowHeight / 2, bounds.X + ExpanderMargin +
+                    int dotShift = (bounds.Y + m_rowHeight / 2) % 2;
+                    dc.DrawLine(x + dotShift, bounds.Y + m_rowHeight / 2, bounds.X + ExpanderMargin +
                         (node.ChildCount > 0 ? 0 : ExpanderSize), bounds.Y + m_rowHeight / 2, LineColor, 1, DashStyle.Dot);
 
                     // Vertical dotted segments start on even Y values. Segments from adjacent rows
@@ -710,15 +710,15 @@ namespace MindFusion.WinForms.Controls
                     // For each ancestor that still has a later visible sibling, a vertical line is
                     // drawn through this row at that ancestor's column. Each step up moves one
                     // indent width further left.
-                    int i = x;
+                    int ancestorX = x;
                     for (ITreeNode curr = node.Parent; curr != null; curr = curr.Parent)
                     {
-                        i -= m_childIndentWidth;
+                        ancestorX -= m_childIndentWidth;
 
                         sibling = curr.GetNextVisibleSibling();
                         if (sibling != null)
                             if (sibling.Parent == curr.Parent)
-                                dc.DrawLine(i, EvenBoundY(bounds.Y), i, EvenBoundY(bounds.Y + measuredSize.Height), LineColor, 1, DashStyle.Dot);
+                                dc.DrawLine(ancestorX, EvenBoundY(bounds.Y), ancestorX, EvenBoundY(bounds.Y + measuredSize.Height), LineColor, 1, DashStyle.Dot);
                     }
                 }
             }
