@@ -580,8 +580,7 @@ namespace MindFusion.WinForms.Controls
             }
             else
             {
-                string str = node.ToString();
-                return dc.MeasureString(str, Font.Name, Font.Size, Font.Style, maxWidth, m_wrapText, m_maxWrapLines);
+                return dc.MeasureString(node.ToString(), Font.Name, Font.Size, Font.Style, maxWidth, m_wrapText, m_maxWrapLines);
             }
         }
 
