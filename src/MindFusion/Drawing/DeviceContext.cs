@@ -88,7 +88,7 @@ namespace MindFusion.Drawing
 			}
 
 			// restore text background mode and color (fill)
-			Interop.BackgroundMode oTBMode = Interop.SetBkMode(dc, this.textBackgroundMode);
+			Interop.SetBkMode(dc, this.textBackgroundMode);
 			// FillRectangle changes the background colour to fill; currentBkColor holds the colour
 			// the DC had before the first such call.
 			if (currentBkColor != null)
@@ -133,7 +133,7 @@ namespace MindFusion.Drawing
 			get
 			{
 				Interop.RECT bounds = new Interop.RECT();
-				Interop.ClipRegionResult result = Interop.GetClipBox(dc, out bounds);
+				Interop.GetClipBox(dc, out bounds);
 				return Rectangle.FromLTRB(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
 			}
 		}
@@ -172,7 +172,7 @@ namespace MindFusion.Drawing
 			}
 			set
 			{
-				Interop.TextAligns res = Interop.SetTextAlign(dc, value);
+				Interop.SetTextAlign(dc, value);
 			}
 		}
 		#endregion
@@ -1406,8 +1406,8 @@ namespace MindFusion.Drawing
 				throw new InvalidOperationException(StringTable.ReadString(1));
 
 			SelectPen(color, size, style);
-			bool attributeMoved = Interop.MoveToEx(dc, x1, y1, IntPtr.Zero);
-			bool drawn = Interop.LineTo(dc, x2, y2);
+			Interop.MoveToEx(dc, x1, y1, IntPtr.Zero);
+			Interop.LineTo(dc, x2, y2);
 		}
 
 		public void DrawRectangle(Rectangle rect, Color color, int size, DashStyle style)
@@ -1420,7 +1420,7 @@ namespace MindFusion.Drawing
 			// filled.
 			SelectBrush(Color.Transparent);
 
-			bool drawn = Interop.Rectangle(dc,
+			Interop.Rectangle(dc,
 				rect.Left, rect.Top, rect.Right, rect.Bottom);
 		}
 
@@ -1432,7 +1432,7 @@ namespace MindFusion.Drawing
 			SelectPen(color, size, style);
 			SelectBrush(Color.Transparent);
 
-			bool drawn = Interop.Rectangle(dc,
+			Interop.Rectangle(dc,
 				left, top, right, bottom);
 		}
 
@@ -1493,16 +1493,16 @@ namespace MindFusion.Drawing
 			switch (mode)
 			{
 				case CombineMode.Intersect:
-					int res = Interop.IntersectClipRect(dc, rect.Left, rect.Top, rect.Right, rect.Bottom);
+					Interop.IntersectClipRect(dc, rect.Left, rect.Top, rect.Right, rect.Bottom);
 					break;
 				case CombineMode.Exclude:
-					int res2 = Interop.ExcludeClipRect(dc, rect.Left, rect.Top, rect.Right, rect.Bottom);
+					Interop.ExcludeClipRect(dc, rect.Left, rect.Top, rect.Right, rect.Bottom);
 					break;
 				case CombineMode.Replace:
 					// SelectClipRgn copies the region, so the handle can be deleted right away.
 					IntPtr hRgn = Interop.CreateRectRgn(rect.Left, rect.Top, rect.Right, rect.Bottom);
-					Interop.ClipRegionResult res3 = Interop.SelectClipRgn(dc, hRgn);
-					bool deleted = Interop.DeleteObject(hRgn);
+					Interop.SelectClipRgn(dc, hRgn);
+					Interop.DeleteObject(hRgn);
 					break;
 				default:
 					throw new NotImplementedException();
@@ -1634,10 +1634,9 @@ namespace MindFusion.Drawing
 
 			public IntPtr Create()
 			{
-				var c = Color.Transparent;
 				// Transparent returns the stock null pen; stock objects are not freed by
 				// DeleteObject, so deleting them later does no harm.
-				if (c.Equals(color))
+				if (Color.Transparent.Equals(color))
 					return Interop.GetStockObject(Interop.StockObjects.NullPen);
 
 				Interop.PenStyle ps = PenStyle;
