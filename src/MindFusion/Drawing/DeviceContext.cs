@@ -330,7 +330,7 @@ namespace MindFusion.Drawing
 			if (wrapText)
 				maxWrapLine = Math.Min(maxWrapLines, maxWrapLine);
 			for (int i = 0; i < maxWrapLine; ++i)
-				w = Math.Max(w, (int)sizes[i].cx);
+				w = Math.Max(w, sizes[i].cx);
 
 			// Height uses the font's line spacing per line, not the measured cy values.
 			h = (int)(textHeight * maxWrapLine);
@@ -1279,7 +1279,7 @@ namespace MindFusion.Drawing
 			// the DC had before the first change, restored in Dispose.
 			if (newTextColor == null || newTextColor != rgb)
 			{
-				var prevTextColor = (int)Interop.SetTextColor(dc, rgb);
+				var prevTextColor = Interop.SetTextColor(dc, rgb);
 				// Only the first SetTextColor result is remembered; later results are our own
 				// colours and would overwrite the original if stored.
 				if (newTextColor == null)
