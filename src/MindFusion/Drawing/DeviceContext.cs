@@ -1121,9 +1121,9 @@ namespace MindFusion.Drawing
 			lineDescents.Add(maxLineDescent);
 
 			int h = 0;
-			int n2 = 0;
-			while (n2 < Math.Min(maxWrapLines, lineAscents.Count))
-				h += (int)lineAscents[n2++];
+			int summedLines = 0;
+			while (summedLines < Math.Min(maxWrapLines, lineAscents.Count))
+				h += (int)lineAscents[summedLines++];
 
 			int y = 0;
 			switch (valign)
@@ -1146,9 +1146,9 @@ namespace MindFusion.Drawing
 			curFontItalic = (fontStyle & FontStyle.Italic) == FontStyle.Italic;
 			var curColor = color;
 			
-			// li walks pieces and li2 walks finished lines; the inner loop consumes one line's
+			// li walks pieces and lineNumber walks finished lines; the inner loop consumes one line's
 			// pieces and stops on its null break marker.
-			for (int li = 0, li2 = 0; li < lines.Count; li++)
+			for (int li = 0, lineNumber = 0; li < lines.Count; li++)
 			{
 				int lineWidth = 0;
 				// The full line width is summed first so the line can be centred or right aligned
@@ -1160,8 +1160,8 @@ namespace MindFusion.Drawing
 					lineWidth += sizes[i].cx;
 				}
 
-				var runLineSpacing = (int)lineAscents[li2];
-				var runAscent = (int)lineDescents[li2];
+				var runLineSpacing = (int)lineAscents[lineNumber];
+				var runAscent = (int)lineDescents[lineNumber];
 
 				y += runAscent;
 				int textX = 0;
@@ -1231,7 +1231,7 @@ namespace MindFusion.Drawing
 				y += runLineSpacing - runAscent;
 				// Drawing stops once maxWrapLines lines have been output, matching the height used
 				// for alignment.
-				if (++li2 >= maxWrapLines)
+				if (++lineNumber >= maxWrapLines)
 					break;
 
 				continue;
