@@ -57,12 +57,12 @@ namespace MindFusion.Drawing
 		public void Dispose()
 		{
 			// deselect current font object; one that the cache does not hold is deleted here
-			if (currentFont != null)
+			if (originalFont != null)
 			{
-				IntPtr selectedFont = Interop.SelectObject(dc, currentFont.Value);
+				IntPtr selectedFont = Interop.SelectObject(dc, originalFont.Value);
 				if (!fonts.ContainsKey(currFont))
 					Interop.DeleteObject(selectedFont);
-				currentFont = null;
+				originalFont = null;
 			}
 
 			// should we restore text color?
@@ -73,26 +73,26 @@ namespace MindFusion.Drawing
 			}
 
 			// should we restore current pen?
-			if (currentPen != null)
+			if (originalPen != null)
 			{
 				// SelectObject puts the original pen back and returns ours, which is then deleted.
-				Interop.DeleteObject(Interop.SelectObject(dc, currentPen.Value));
-				currentPen = null;
+				Interop.DeleteObject(Interop.SelectObject(dc, originalPen.Value));
+				originalPen = null;
 			}
 
 			// should we restore current brush?
-			if (currentBrush != null)
+			if (originalBrush != null)
 			{
-				Interop.DeleteObject(Interop.SelectObject(dc, currentBrush.Value));
-				currentBrush = null;
+				Interop.DeleteObject(Interop.SelectObject(dc, originalBrush.Value));
+				originalBrush = null;
 			}
 
 			// restore text background mode and color (fill)
 			Interop.SetBkMode(dc, this.textBackgroundMode);
-			// FillRectangle changes the background colour to fill; currentBkColor holds the colour
+			// FillRectangle changes the background colour to fill; originalBkColor holds the colour
 			// the DC had before the first such call.
-			if (currentBkColor != null)
-				Interop.SetBkColor(dc, (int)currentBkColor.Value);
+			if (originalBkColor != null)
+				Interop.SetBkColor(dc, (int)originalBkColor.Value);
 
 			// destroy DC
 			// only if it was created via constructor
@@ -1245,7 +1245,7 @@ namespace MindFusion.Drawing
 
 		private Dictionary<FontKey, IntPtr> fonts;
 		private FontKey currFont;
-		private IntPtr? currentFont;
+		private IntPtr? originalFont;
 		private const int maxCachedFonts = 50;
 
 		private Dictionary<string, FontFamily> fontFamilies;
@@ -1264,13 +1264,13 @@ namespace MindFusion.Drawing
 		private int? textColor, newTextColor;
 
 		private PenKey currPen;
-		private IntPtr? currentPen;
+		private IntPtr? originalPen;
 
 		private BrushKey currBrush;
-		private IntPtr? currentBrush;
+		private IntPtr? originalBrush;
 
 		private Interop.BackgroundMode textBackgroundMode;
-		private uint? currentBkColor;
+		private uint? originalBkColor;
 
 		private void SelectText(Color c)
 		{
@@ -1299,7 +1299,7 @@ namespace MindFusion.Drawing
 				// deleted at once.
 				IntPtr hCurrentPen = Interop.SelectObject(dc, hNewPen);
 				if (currPen == null)
-					currentPen = hCurrentPen;
+					originalPen = hCurrentPen;
 				else
 					Interop.DeleteObject(hCurrentPen);
 				currPen = newPen;
@@ -1316,7 +1316,7 @@ namespace MindFusion.Drawing
 				// and is kept, later ones are ours and are deleted.
 				var hCurrentBrush = Interop.SelectObject(dc, hNewBrush);
 				if (currBrush == null)
-					currentBrush = hCurrentBrush;
+					originalBrush = hCurrentBrush;
 				else
 					Interop.DeleteObject(hCurrentBrush);
 				currBrush = newBrush;
@@ -1344,7 +1344,7 @@ namespace MindFusion.Drawing
 				// The very first swap captures the DC's original font so Dispose can select it
 				// back; it must never be deleted because this class does not own it.
 				if (currFont == null)
-					currentFont = hCurrentFont;
+					originalFont = hCurrentFont;
 				else if (!fonts.ContainsKey(currFont))
 					Interop.DeleteObject(hCurrentFont);
 				currFont = newFont;
@@ -1447,8 +1447,8 @@ namespace MindFusion.Drawing
 			// is cheaper than a brush fill.
 			Interop.ExtTextOut(dc, 0, 0, Interop.TextOutOptions.Opaque, ref r, null, 0, null);
 
-			if (currentBkColor == null)
-				currentBkColor = prevBkTextColor;
+			if (originalBkColor == null)
+				originalBkColor = prevBkTextColor;
 		}
 
 		public void FillPolygon(Point[] points, Color color)
