@@ -1472,8 +1472,8 @@ namespace MindFusion.Drawing
 			if (asBitmap == null)
 				return;
 
-			using (var glassImage = OffscreenBitmap.Create(dc, asBitmap))
-				glassImage.Draw(dc, x, y);
+			using (var offscreenBitmap = OffscreenBitmap.Create(dc, asBitmap))
+				offscreenBitmap.Draw(dc, x, y);
 		}
 
 		public void DrawImage(Image image, Rectangle rect)
@@ -1482,9 +1482,9 @@ namespace MindFusion.Drawing
 			if (asBitmap == null)
 				return;
 
-			using (var glassImage = OffscreenBitmap.Create(dc, asBitmap))
+			using (var offscreenBitmap = OffscreenBitmap.Create(dc, asBitmap))
 			{
-				glassImage.Draw(dc, rect);
+				offscreenBitmap.Draw(dc, rect);
 			}
 		}
 
