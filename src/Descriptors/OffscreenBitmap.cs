@@ -51,7 +51,7 @@ namespace Descriptors
 
 			// Size is read back from the handle, since the caller passes only the handle.
 			Interop.BITMAP bitmap = new Interop.BITMAP();
-            int initOk = Interop.GetObjectBitmap(this.hBitmap, Interop.SizeOf(bitmap), ref bitmap);
+            Interop.GetObjectBitmap(this.hBitmap, Interop.SizeOf(bitmap), ref bitmap);
             this.width = bitmap.bmWidth;
             this.height = bitmap.bmHeight;
 		}
@@ -103,9 +103,9 @@ namespace Descriptors
                 if (hBitmap != IntPtr.Zero)
                 {
                     // Restores the original bitmap first so the DC and bitmap can each be deleted.
-                    IntPtr pm = Interop.SelectObject(hMemoryDc, hOldBitmap);
-                    bool ok = Interop.DeleteDC(hMemoryDc);
-                    bool ok1 = Interop.DeleteObject(hBitmap);
+                    Interop.SelectObject(hMemoryDc, hOldBitmap);
+                    Interop.DeleteDC(hMemoryDc);
+                    Interop.DeleteObject(hBitmap);
                     hMemoryDc = IntPtr.Zero;
                     hBitmap = IntPtr.Zero;
                     hOldBitmap = IntPtr.Zero;
@@ -185,7 +185,7 @@ namespace Descriptors
 
 		public void Draw(IntPtr hdc, int x, int y)
 		{
-			bool ok = Interop.BitBlt(
+			Interop.BitBlt(
 				hdc, x, y, width, height,
 				hMemoryDc, 0, 0,
 				Interop.RasterOperations.SRCCOPY);
