@@ -174,7 +174,7 @@ namespace MindFusion.WinForms.Controls
 			if (image != null)
 			{
 				ImagePainter.Draw(new GdiGraphics(e.Graphics), image, rect,
-					ImageAlignmentToImageAlignment(imageAlign));
+					ContentAlignmentToImageAlignment(imageAlign));
 			}
 
 			if (customDraw == CustomDraw.Extra2)
@@ -370,7 +370,7 @@ namespace MindFusion.WinForms.Controls
 		/// Maps a ContentAlignment to horizontal and vertical flags. A missing flag means centred
 		/// on that axis, so MiddleCenter maps to None, and TopLeft maps to Left|Top.
 		/// </summary>
-		private static MindFusion.Drawing.ImageAlignment ImageAlignmentToImageAlignment(ContentAlignment align)
+		private static MindFusion.Drawing.ImageAlignment ContentAlignmentToImageAlignment(ContentAlignment align)
 		{
 			MindFusion.Drawing.ImageAlignment converted = MindFusion.Drawing.ImageAlignment.None;
 			if (align == ContentAlignment.BottomLeft ||
