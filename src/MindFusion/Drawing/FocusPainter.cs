@@ -19,9 +19,9 @@ namespace MindFusion.Drawing
             System.Drawing.Rectangle rect,
             int inflate)
 		{
-			System.Drawing.Rectangle pr = rect;
-			pr.Inflate(-inflate, -inflate);
-			ControlPaint.DrawFocusRectangle(target, pr);
+			System.Drawing.Rectangle focusRect = rect;
+			focusRect.Inflate(-inflate, -inflate);
+			ControlPaint.DrawFocusRectangle(target, focusRect);
 		}
 	}
 }
