@@ -100,7 +100,7 @@ namespace Descriptors
 
 			// Flag 512 fits the image to the rectangle keeping its aspect ratio: a 200x100 image
 			// in a 100x100 rect becomes 100x50.
-			if (((int)align & 512) > 0)
+			if ((align & MindFusion.Drawing.ImageAlignment.Fit) > 0)
 			{
                 float rectWidth = rect.Width;
                 float rectHeight = rect.Height;
@@ -127,14 +127,14 @@ namespace Descriptors
 
 			// Flags 1 and 4 together stretch the width to the full rect; 4 alone aligns right, and
 			// neither centres horizontally below.
-			if (((int)align & 1) > 0)
+			if ((align & MindFusion.Drawing.ImageAlignment.Left) > 0)
 			{
 				x = 0;
 
-				if (((int)align & 4) > 0)
+				if ((align & MindFusion.Drawing.ImageAlignment.Right) > 0)
 					destImgWidth = rect.Width;
 			}
-			else if (((int)align & 4) > 0)
+			else if ((align & MindFusion.Drawing.ImageAlignment.Right) > 0)
             {
                 x = rect.Width - destImgWidth;
             }
@@ -148,14 +148,14 @@ namespace Descriptors
 			}
 
 			// Flags 2 and 8 together stretch the height to the full rect; 8 alone aligns bottom.
-			if (((int)align & 2) > 0)
+			if ((align & MindFusion.Drawing.ImageAlignment.Top) > 0)
 			{
 				y = 0;
 
-				if (((int)align & 8) > 0)
+				if ((align & MindFusion.Drawing.ImageAlignment.Bottom) > 0)
 					destImgHeight = rect.Height;
 			}
-			else if (((int)align & 8) > 0)
+			else if ((align & MindFusion.Drawing.ImageAlignment.Bottom) > 0)
             {
                 y = rect.Height - destImgHeight;
             }
@@ -170,7 +170,7 @@ namespace Descriptors
             
 			// Flag 1024 tiles from the aligned position, first stepping back so tiles also cover
 			// the area above and left of it.
-			if (((int)align & 1024) > 0)
+			if ((align & MindFusion.Drawing.ImageAlignment.Tile) > 0)
 			{
                 float ox = rect.X + x;
                 float oy = rect.Y + y;
