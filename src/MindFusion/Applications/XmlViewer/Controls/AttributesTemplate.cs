@@ -79,7 +79,7 @@ namespace MindFusion.Applications.XmlViewer.Controls
 				}
 
 				// Check if an attribute with the same name already exists
-				bool attributeExists = true;
+				bool uniqueName = true;
 				if (currentElement.AttributeCount > 0)
 				{
 					foreach (Attribute attr in currentElement.Attributes)
@@ -88,14 +88,14 @@ namespace MindFusion.Applications.XmlViewer.Controls
 						// attribute's full name.
 						if (attr.FullName == attributeName)
 						{
-							attributeExists = false;
+							uniqueName = false;
 							errors = "An attribute with the specified name already exists.";
 							break;
 						}
 					}
 				}
 
-				if (validName && attributeExists)
+				if (validName && uniqueName)
 				{
 					string prefix = String.Empty;
 					// The name is split at the first colon, so "a:b" gives prefix "a" and name
