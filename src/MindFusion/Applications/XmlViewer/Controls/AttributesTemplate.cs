@@ -142,7 +142,7 @@ namespace MindFusion.Applications.XmlViewer.Controls
 			{
 				if (name == "version")
 				{
-					DialogResult choice = MessageBox.Show(this, "<?xml?> declaration should always have version attribute.",
+					MessageBox.Show(this, "<?xml?> declaration should always have version attribute.",
 						"Infomation", MessageBoxButtons.OK, MessageBoxIcon.Information);
 					return;
 				}
@@ -159,7 +159,7 @@ namespace MindFusion.Applications.XmlViewer.Controls
 				{
 					if (attr.FullName == name)
 					{
-						bool result = currentElement.Attributes.Remove(attr);
+						currentElement.Attributes.Remove(attr);
 						if (currentElement.Document != null)
 							currentElement.Document.IsModified = true;
 						this.propertyGrid.Refresh();
