@@ -18,16 +18,16 @@ namespace MindFusion.Applications.XmlViewer
 			InitializeComponent();
 
 			// hack: these controls are used in different versions of the template
-			var button1 = m_template.Controls["button1"] as System.Windows.Forms.Button;
-			if (button1 != null)
+			var findNextButton = m_template.Controls["button1"] as System.Windows.Forms.Button;
+			if (findNextButton != null)
 			{
-				AcceptButton = button1;
-				button1.Click += FindNext_Clicked;
+				AcceptButton = findNextButton;
+				findNextButton.Click += FindNext_Clicked;
 			}
 
-			var button2 = m_template.Controls["button2"] as System.Windows.Forms.Button;
-			if (button2 != null)
-				button2.Click += FindPrev_Clicked;
+			var findPreviousButton = m_template.Controls["button2"] as System.Windows.Forms.Button;
+			if (findPreviousButton != null)
+				findPreviousButton.Click += FindPrev_Clicked;
 		}
 
 		/// <summary>
