@@ -114,7 +114,7 @@ namespace MindFusion.Applications.XmlViewer.Controls
 				offsetY = 0;
 			}
 
-			bool focused = Focus();
+			Focus();
 		}
 
 		/// <summary>
