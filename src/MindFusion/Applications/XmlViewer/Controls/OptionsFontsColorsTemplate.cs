@@ -49,15 +49,15 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			// These strings are compared against the selected item in the checked, color and
 			// update handlers, so the text and order added here must match the ReadString ids used
 			// there.
-			int j = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12853));
-			int k = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12864));
-			int d = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(3618));
-			int e = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12889));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12853));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12864));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(3618));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12889));
 			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12918));
-			int f = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12980));
-			int g = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12949));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12980));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(12949));
 			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(13021));
-			int b = _listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(3627));
+			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(3627));
 			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(13078));
 			_listBoxSyntaxElements.Items.Add(Descriptors.StringTable.ReadString(13099));
 			// Selecting the first element fires OnSyntaxElementsSelectedIndexChanged, which
@@ -79,10 +79,10 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			// thing in each of them.
 			foreach (Color color in colors)
 			{
-				int backColorIndex = m_comboBoxBackColor.Items.Add(color);
-				int selectionColorIndex = m_comboBoxSelectionColor.Items.Add(color);
-				int selectionTextColorIndex = m_comboBoxSelectionChildColor.Items.Add(color);
-				int foreColorIndex = m_comboBoxForeColor.Items.Add(color);
+				m_comboBoxBackColor.Items.Add(color);
+				m_comboBoxSelectionColor.Items.Add(color);
+				m_comboBoxSelectionChildColor.Items.Add(color);
+				m_comboBoxForeColor.Items.Add(color);
 			}
 		}
 
