@@ -744,7 +744,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			if (check == CheckState.Indeterminate)
 				return null;
 			else
-				return (bool?)(check == CheckState.Checked);
+				return check == CheckState.Checked;
 		}
 
 		private void OnBackColorSelectedIndexChanged(object sender, EventArgs e)
