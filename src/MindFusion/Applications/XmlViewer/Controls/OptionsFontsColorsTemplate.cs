@@ -923,8 +923,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			{
                 // Returns the combo's color as is, so the empty entry comes back as Color.Empty
                 // instead of null, unlike GetColorFromList.
-                Color? color = (Color)m_comboBoxBackColor.SelectedItem;
-                return color;
+                return (Color)m_comboBoxBackColor.SelectedItem;
 			}
 			
 			set
@@ -940,8 +939,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
         {
 			get
 			{
-                Color? color = (Color)m_comboBoxSelectionColor.SelectedItem;
-                return color;
+                return (Color)m_comboBoxSelectionColor.SelectedItem;
             }
 
 			set
@@ -957,8 +955,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
         {
 			get
 			{
-				Color? color = (Color)m_comboBoxSelectionChildColor.SelectedItem;
-				return color;
+				return (Color)m_comboBoxSelectionChildColor.SelectedItem;
 			}
 
 			set
