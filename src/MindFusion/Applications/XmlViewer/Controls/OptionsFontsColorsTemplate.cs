@@ -269,7 +269,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			m_checkBoxBold.TabIndex = 12;
 			m_checkBoxBold.Text = Descriptors.StringTable.ReadString(13581);
 			m_checkBoxBold.UseVisualStyleBackColor = true;
-			m_checkBoxBold.CheckedChanged += new EventHandler(OnElementItemChecked);
+			m_checkBoxBold.CheckedChanged += new EventHandler(OnBoldCheckedChanged);
 			//
 			// m_checkBoxItalic
 			//
@@ -282,7 +282,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			m_checkBoxItalic.TabIndex = 13;
 			m_checkBoxItalic.Text = Descriptors.StringTable.ReadString(13615);
 			m_checkBoxItalic.UseVisualStyleBackColor = true;
-			m_checkBoxItalic.CheckedChanged += new EventHandler(OnElementItemCheckedChanged);
+			m_checkBoxItalic.CheckedChanged += new EventHandler(OnItalicCheckedChanged);
 			//
 			// m_labelPreview
 			//
@@ -518,7 +518,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			SetTextFontRelated();
 		}
 
-		private void OnElementItemChecked(object sender, EventArgs e)
+		private void OnBoldCheckedChanged(object sender, EventArgs e)
 		{
 			// Skips storing while UpdateColorLists is loading the selected element's values.
 			if (m_ignoreItemCheck)
@@ -554,7 +554,7 @@ namespace MindFusion.Applications.XmlViewer.Controls {
 			}
 		}
 
-		private void OnElementItemCheckedChanged(object sender, EventArgs e)
+		private void OnItalicCheckedChanged(object sender, EventArgs e)
 		{
 			if (m_ignoreItemCheck)
 				return;
