@@ -26,7 +26,7 @@ namespace MindFusion.Applications.XmlViewer
             InitializeComponent();
 			
 			pageListBox.Items.Add(Descriptors.StringTable.ReadString(11468));
-			int fontsPageIndex = pageListBox.Items.Add(Descriptors.StringTable.ReadString(11483));
+			pageListBox.Items.Add(Descriptors.StringTable.ReadString(11483));
 			
             // create the general template
             generalTemplate = new OptionsGeneralTemplate();
@@ -64,8 +64,7 @@ namespace MindFusion.Applications.XmlViewer
         private void pageListBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             pagePanel.Controls.Clear();
-            int i = pageListBox.SelectedIndex;
-            switch (i)
+            switch (pageListBox.SelectedIndex)
             {
                 case 0:
                     pagePanel.Controls.Add(generalTemplate);
