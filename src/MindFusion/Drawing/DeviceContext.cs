@@ -634,7 +634,7 @@ namespace MindFusion.Drawing
 						int runHeight = sz.cy;
 						string[] words = SplitText(rl);
 						Interop.ABCFloat[] abcFloatWidth = new Interop.ABCFloat[1];
-						int n = 0;
+						int firstWord = 0;
 
 						for (int wi = 0; wi < words.Length; )
 						{
@@ -659,13 +659,13 @@ namespace MindFusion.Drawing
 
 							// The overflowing word is given back unless it is the very first word
 							// tried, which would leave nothing to place.
-							if (wi > n && !allFit)
+							if (wi > firstWord && !allFit)
 							{
 								wi--;
 								lineWidth -= sizeAll.cx;
 							}
 
-							if (wi == n)
+							if (wi == firstWord)
 							{
 								// no words fit within maxWidth
 
@@ -752,7 +752,7 @@ namespace MindFusion.Drawing
 							}
 							else
 							{
-								lines.Add(string.Join("", words, n, wi - n));
+								lines.Add(string.Join("", words, firstWord, wi - firstWord));
 								sizes.Add(new Interop.SIZE((int)(lineWidth - x), runHeight));
 								runIndices.Add(ri);
 								x = (int)lineWidth;
@@ -774,7 +774,7 @@ namespace MindFusion.Drawing
 							if (lineAscents.Count >= maxWrapLines)
 								break;
 
-							n = wi;
+							firstWord = wi;
 
 						} // split words loop
 					}
@@ -939,7 +939,7 @@ namespace MindFusion.Drawing
 							int runHeight = sz.cy;
 							string[] words = SplitText(rl);
 							Interop.ABCFloat[] abcFloatWidth = new Interop.ABCFloat[1];
-							int n = 0;
+							int firstWord = 0;
 							for (int wi = 0; wi < words.Length; )
 							{
 								Interop.SIZE sizeAll = new Interop.SIZE();
@@ -959,13 +959,13 @@ namespace MindFusion.Drawing
 									}
 								}
 
-								if (wi > n && !allFit)
+								if (wi > firstWord && !allFit)
 								{
 									wi--;
 									lineWidth -= sizeAll.cx;
 								}
 
-								if (wi == n)
+								if (wi == firstWord)
 								{
 									// no words fit within line width
 									
@@ -1051,7 +1051,7 @@ namespace MindFusion.Drawing
 								}
 								else
 								{									
-									lines.Add(string.Join("", words, n, wi - n));
+									lines.Add(string.Join("", words, firstWord, wi - firstWord));
 									sizes.Add(new Interop.SIZE((int)(lineWidth - x), runHeight));
 									runIndices.Add(ri);
 									x = (int)lineWidth;
@@ -1076,7 +1076,7 @@ namespace MindFusion.Drawing
 									break;
 								}
 								
-								n = wi;
+								firstWord = wi;
 
 							} // split words loop
 						}
