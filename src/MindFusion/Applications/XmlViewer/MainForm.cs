@@ -2297,7 +2297,7 @@ namespace MindFusion.Applications.XmlViewer
             // 
             // fileCloseAllSeparator
             // 
-            this.fileCloseAllSeparator.Name = "fileExit1MenuItem";
+            this.fileCloseAllSeparator.Name = "fileCloseAllSeparator";
             this.fileCloseAllSeparator.Size = new System.Drawing.Size(152, 6);
             // 
             // fileOpenRecentMenuItem
