@@ -37,13 +37,13 @@ namespace MindFusion.Applications.XmlViewer
 
 			// Named colours round-trip by name; all others are written as alpha, red, green and
 			// blue hex fields.
-			if ((value).Value.IsNamedColor)		
-				return (value).Value.Name;
-			else return Descriptors.StringTable.ReadString(11516) + (value).Value.A.ToString(Descriptors.StringTable.ReadString(11519)) +
+			if (value.Value.IsNamedColor)		
+				return value.Value.Name;
+			else return Descriptors.StringTable.ReadString(11516) + value.Value.A.ToString(Descriptors.StringTable.ReadString(11519)) +
 
-				(value).Value.R.ToString(Descriptors.StringTable.ReadString(11519)) +
-				(value).Value.G.ToString(Descriptors.StringTable.ReadString(11519)) +
-				(value).Value.B.ToString(Descriptors.StringTable.ReadString(11519));
+				value.Value.R.ToString(Descriptors.StringTable.ReadString(11519)) +
+				value.Value.G.ToString(Descriptors.StringTable.ReadString(11519)) +
+				value.Value.B.ToString(Descriptors.StringTable.ReadString(11519));
 		}
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace MindFusion.Applications.XmlViewer
 			if (value == null)
 				return "";
 
-			return System.Convert.ToString((value).Value);
+			return System.Convert.ToString(value.Value);
 		}
 
 		/// <summary>
