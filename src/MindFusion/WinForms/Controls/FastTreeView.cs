@@ -1184,7 +1184,7 @@ namespace MindFusion.WinForms.Controls
             if (ClientRectangle.Height == 0)
                 return false;
 
-            bool layoutChanged = UpdateModel();
+            UpdateModel();
 
             // BinarySearch depends on the flat list being sorted by TreeNodeComparer, which must
             // agree with the display order.
